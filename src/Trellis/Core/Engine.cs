@@ -331,7 +331,7 @@ public sealed class Engine
             Native.GetCursorPos(out var cp);
             // Any window action should act on the display that window is actually
             // on, not on whichever display the mouse last touched.
-            var mon = hwnd != IntPtr.Zero && Win.Check(hwnd, Cfg) == Why.Yes
+            var mon = hwnd != IntPtr.Zero && Win.Check(hwnd, Cfg) == Why.Ok
                 ? Monitors.Of(hwnd)
                 : Monitors.At(cp.X, cp.Y);
             var all = Layouts;
@@ -345,7 +345,7 @@ public sealed class Engine
         }
 
         var check = Win.Check(hwnd, Cfg);
-        if (check != Why.Yes) { return Refuse(hwnd, check); }
+        if (check != Why.Ok) { return Refuse(hwnd, check); }
 
         var m = Monitors.Of(hwnd);
         var rects = RectsOf(m);
@@ -470,7 +470,7 @@ public sealed class Engine
     {
         if (!Allowed() || !Running) { return "refused"; }
         var why = Win.Check(hwnd, Cfg);
-        if (why != Why.Yes) { return Refuse(hwnd, why); }
+        if (why != Why.Ok) { return Refuse(hwnd, why); }
         var m = Monitors.Of(hwnd);
         var now = Native.Visible(hwnd);
         // Example: a window centred at 960,540 asked to be 1280×720 gets L=320, T=180, and is then
@@ -704,7 +704,7 @@ public sealed class Engine
         EndDrag(false);
         if (!Allowed()) { Apply(); return; } // a window can still be dragging when the trial runs out
         Monitors.Refresh();
-        if (Win.Check(hwnd, Cfg) != Why.Yes) { return; }
+        if (Win.Check(hwnd, Cfg) != Why.Ok) { return; }
         var start = Native.Visible(hwnd);
         _drag = new Drag { Hwnd = hwnd, Start = start, Last = start };
         WatchThreadOf(hwnd);
@@ -1139,7 +1139,7 @@ public sealed class Engine
                 if (win && !rest)
                 {
                     var hwnd = Native.GetForegroundWindow();
-                    if (Win.Check(hwnd, Cfg) == Why.Yes)
+                    if (Win.Check(hwnd, Cfg) == Why.Ok)
                     {
                         // Left and right step through zones, up fills the nearest zone, and down
                         // puts the window back where it was.
@@ -1194,7 +1194,7 @@ public sealed class Engine
 
     private void NewWindow(IntPtr hwnd, int attempt)
     {
-        if (Win.Check(hwnd, Cfg) != Why.Yes)
+        if (Win.Check(hwnd, Cfg) != Why.Ok)
         {
             // Some apps create a window that is not shown, then configure it and show
             // it. A single retry is enough and leaves ordinary windows untouched.
@@ -1733,7 +1733,7 @@ public sealed class Engine
         {
             // Closed windows are pruned as the memory is walked.
             if (!Native.IsWindow(hwnd)) { d.Remove(hwnd); continue; }
-            if (Win.Check(hwnd, Cfg) != Why.Yes || Native.IsIconic(hwnd)) { continue; }
+            if (Win.Check(hwnd, Cfg) != Why.Ok || Native.IsIconic(hwnd)) { continue; }
             bool maxed = Native.IsZoomed(hwnd);
             // Windows already in their remembered rectangle and maximise state are left alone, and
             // do not count as moved.
@@ -1794,7 +1794,7 @@ public sealed class Engine
         // Quick is compared against its value at the last profile change. A difference means the
         // displays are changing and DisplayChanged has not run yet.
         if (Monitors.Quick != _quick) { return; }
-        if (Native.IsIconic(hwnd) || Win.Check(hwnd, Cfg) != Why.Yes) { return; }
+        if (Native.IsIconic(hwnd) || Win.Check(hwnd, Cfg) != Why.Ok) { return; }
         if (!_memory.TryGetValue(_profile, out var d)) { _memory[_profile] = d = new(); }
         // Past 500 entries, handles of destroyed windows are pruned from this profile's memory
         // before another is added.
@@ -1887,7 +1887,7 @@ public sealed class Engine
                 if (!Running) { return "paused"; }
                 if (hwnd == 0) { hwnd = Native.GetForegroundWindow(); }
                 var why = Win.Check(hwnd, Cfg);
-                if (why != Why.Yes) { return Refuse(hwnd, why); }
+                if (why != Why.Ok) { return Refuse(hwnd, why); }
                 Monitors.Refresh();
                 // An optional display number; otherwise the window's own display.
                 var sm = a.Length > 2 && int.TryParse(a[2], out var si) && si >= 1 && si <= Monitors.All.Count

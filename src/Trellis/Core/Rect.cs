@@ -5,7 +5,7 @@ namespace Trellis.Core;
 
 /// <summary>Pixel rectangle, half-open [L,R)·[T,B). Right/Bottom are exclusive —
 /// the gap model is explicit midpoint-half margins, not subtract-one arithmetic.</summary>
-public readonly struct Rect(int l, int t, int r, int b) : IEquatable<Rect>
+public readonly partial struct Rect(int l, int t, int r, int b) : IEquatable<Rect>
 {
     public readonly int L = l, T = t, R = r, B = b;
     public int W => R - L;

@@ -13,4 +13,5 @@ public enum Why
     Excluded,    // named in the config
     Elevated,    // needs to be admin to move it and we are not
     NotListed,   // not in the sandbox's list
+    TooSmall,    // too small to be a window a person works in
 }

@@ -59,7 +59,7 @@ public static class Win
             // stops the walk. Children in the host's own process are skipped.
             Native.EnumChildWindows(hwnd, (child, _) =>
             {
-                _ = Native.GetWindowThreadProcessId(child, out uint cp);
+                Native.GetWindowThreadProcessId(child, out uint cp);
                 if (cp == proc.Pid) return true;
                 Native.Proc cproc = Native.Process(cp);
                 if (cproc.Path.Length > 0) { exe = cproc.Path; appId = cproc.AppId; }

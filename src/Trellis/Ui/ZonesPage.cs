@@ -125,7 +125,7 @@ public sealed class ZonesPage : PageBase
         _list.Children.Clear();
         foreach (var l in layouts)
         {
-            var current = l.Id == inUse.Id, select = l.Id == _edit?.Id;
+            bool current = l.Id == inUse.Id, select = l.Id == _edit?.Id;
             var row = new Border
             {
                 Padding = new Thickness(10d, 8d, 10d, 8d), CornerRadius = new CornerRadius(7d), Cursor = Cursors.Hand,
