@@ -62,7 +62,7 @@ public sealed class LicencePage : PageBase
 
     public LicencePage()
     {
-        _state = Kit.T("", 24, emphasised: true);
+        _state = Kit.T("", 24, bold: true);
         _message = Kit.T("", 13.5, wrap: true);
         _detail = Kit.T("", 12.5, Kit.Dim, wrap: true);
         _note = Kit.T("", 12.5, Kit.Dim, wrap: true);

@@ -132,7 +132,7 @@ public static class Ux
         {
             var row = new Border { Padding = new Thickness(10, 7, 10, 7), CornerRadius = new CornerRadius(6), Background = System.Windows.Media.Brushes.Transparent, Cursor = Cursors.Hand };
             row.Child = Kit.Stack(1,
-                Kit.T(info.ExeName, 13, emphasis: true),
+                Kit.T(info.ExeName, 13, bold: true),
                 Kit.T(info.Title == "" ? "(no title)" : info.Title, 12, Kit.Dim));
             row.MouseEnter += (_, _) => row.Background = Kit.Panel2;
             row.MouseLeave += (_, _) => row.Background = System.Windows.Media.Brushes.Transparent;
@@ -146,7 +146,7 @@ public static class Ux
         if (list.Children.Count == 0) list.Children.Add(Kit.T("No app windows are open.", 13, Kit.Dim));
 
         var body = new ScrollViewer { MaxHeight = 420, VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Content = list };
-        w = Dialog(title, Kit.Stack(12, Kit.T("Choose a window", 15, emphasis: true), body, Kit.Line_(0, Ghost("Cancel", () => w.Close()))), 520);
+        w = Dialog(title, Kit.Stack(12, Kit.T("Choose a window", 15, bold: true), body, Kit.Line_(0, Ghost("Cancel", () => w.Close()))), 520);
         w.ShowDialog();
         return picked;
     }

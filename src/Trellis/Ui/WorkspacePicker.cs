@@ -46,7 +46,7 @@ public sealed class WorkspacePicker : Window
             DockPanel.SetDock(num, Dock.Right);
             line.Children.Add(num);
             line.Children.Add(Kit.Stack(1,
-                Kit.T(ws.Name, 14, emphasis: true),
+                Kit.T(ws.Name, 14, bold: true),
                 Kit.T(ws.Items.Count == 1 ? "1 app" : $"{ws.Items.Count} apps", 12, Kit.Dim)));
             row.Child = line;
 
