@@ -31,7 +31,7 @@ public partial class App : Application
     public static void RestartElevated()
     {
         var start = new ProcessStartInfo(Environment.ProcessPath!) { UseShellExecute = true, Verb = "runas" };
-        foreach (var arg in Program.Options.Prepend(Environment.ProcessId.ToString()).Prepend("--after"))
+        foreach (var arg in (string[])["--after", Environment.ProcessId.ToString(), .. Program.Options])
             start.ArgumentList.Add(arg);
         try { Process.Start(start)?.Dispose(); }
         catch (Win32Exception ex) { Log.Write("Restart as administrator: " + ex.Message); return; }

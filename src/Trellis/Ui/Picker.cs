@@ -26,7 +26,7 @@ public sealed class Picker : ComboBox
 
     public void SetOptions(IEnumerable<(string Text, Brush? Color)> options, int selected)
     {
-        _quiet = true;
+        // Clearing leaves nothing selected, which raises no Picked.
         Items.Clear();
         foreach (var (text, color) in options)
         {
@@ -34,8 +34,7 @@ public sealed class Picker : ComboBox
             if (color is not null) item.Foreground = color;
             Items.Add(item);
         }
-        SelectedIndex = selected;
-        _quiet = false;
+        Select(selected);
     }
 
     public void Select(int index)
