@@ -37,11 +37,16 @@ public static class Licensing
         Reload();
     }
 
-    /// <summary>Reads the status again from the client, without raising Changed.</summary>
-    public static void Reload() => _status = Client.Status;
+    /// <summary>Reads the status again from the client, raising Changed when it is a new one.</summary>
+    public static void Reload() => Set(Client.Status);
 
+    /// <summary>
+    /// Keeps the status and raises Changed when it differs from the one held, so applying an
+    /// unchanged status (a refused key) does not redraw the pages and wipe their answers.
+    /// </summary>
     public static void Set(LicenceStatus status)
     {
+        if (Equals(status, _status)) return;
         _status = status;
         if (_ui is null || SynchronizationContext.Current == _ui) Changed?.Invoke();
         else _ui.Post(_ => Changed?.Invoke(), null);

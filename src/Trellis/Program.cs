@@ -27,14 +27,17 @@ public static class Program
     /// <summary>What Engine.Command answers when it will not act for want of a licence.</summary>
     const string Refused = "refused: no licence";
 
-    /// <summary>The options that set up this copy (data folder, sandbox, test pointer), to start it again with.</summary>
+    /// <summary>
+    /// The options that set up this copy (data folder, sandbox, test pointer), to start it again
+    /// with; its paths are full, as the copy started again may run in another folder.
+    /// </summary>
     public static string[] Options { get; private set; } = [];
 
     /// <summary>From a later start to the running copy: a command, or none to show the window.</summary>
     internal sealed record Request(string? Pretend, string[] Args);
 
     /// <summary>
-    /// Trellis [--data folder] [--sandbox file] [--test-pointer] [--tray] [--pretend profile] [--out file] [command ...]
+    /// Trellis [--data folder] [--sandbox file] [--test-pointer] [--tray] [--pretend profile] [--out file] [--hwnd handle] [command ...]
     /// <para>
     /// A command goes to the running copy, which answers it; --out also writes the answer to a
     /// file. A plain start while a copy runs shows that copy's window. Otherwise this becomes the
@@ -52,7 +55,8 @@ public static class Program
             if (i < 0 || i + 1 >= rest.Count) return null;
             var value = rest[i + 1];
             rest.RemoveRange(i, 2);
-            if (keep) options.AddRange([option, value]);
+            // The kept options name a file or folder, read later from wherever this copy runs.
+            if (keep) options.AddRange([option, value = Path.GetFullPath(value)]);
             return value;
         }
 
@@ -64,25 +68,34 @@ public static class Program
         var tray = rest.Remove("--tray");
         var pretend = Take("--pretend");
         var output = Take("--out");
+        // Engine.Command takes --hwnd anywhere, so it may also come before the command's name.
+        var hwnd = Take("--hwnd");
         Options = [.. options];
 
         // One running copy per data folder, found by this name.
         var name = "Trellis-" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(Paths.Data.ToLowerInvariant())))[..16];
         if (rest.Count > 0 && Verbs.Contains(rest[0]))
         {
-            var reply = Send(name, new Request(pretend, [.. rest]));
+            var reply = Send(name, new Request(pretend, hwnd is null ? [.. rest] : [.. rest, "--hwnd", hwnd]));
             return reply is null
                 ? Answer("Trellis is not running.", output, NotRunning)
                 : Answer(reply, output, reply == Refused ? NeedsLicence : 0);
         }
 
-        using var instance = new Mutex(false, @"Local\" + name);
-        if (!Own(instance))
+        using var instance = Open(@"Local\" + name);
+        if (instance is null || !Own(instance))
         {
             Send(name, new Request(pretend, []));
             return 0;
         }
         return Run(name, pretend, tray);
+    }
+
+    /// <summary>The copies' mutex, or null when a copy running as administrator holds one this user may not open.</summary>
+    static Mutex? Open(string name)
+    {
+        try { return new Mutex(false, name); }
+        catch (UnauthorizedAccessException) { return null; }
     }
 
     static bool Own(Mutex instance)
@@ -104,7 +117,7 @@ public static class Program
     /// <summary>The running copy: licence, app, data, the engine and its shell, the command pipe, the window.</summary>
     static int Run(string name, string? pretend, bool tray)
     {
-        Monitors.Pretend = pretend;
+        Monitors.Pretend = pretend is "" ? null : pretend;
         // Licensing raises Changed through the context it starts on, which is the UI thread's.
         SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
         Licensing.Start(new MintClient());
@@ -178,11 +191,12 @@ public static class Program
     {
         try
         {
-            // A rehearsed display change, as if the displays had just been changed.
+            // A rehearsed display change, as if the displays had just been changed; an empty
+            // profile ends the rehearsal. A stopped engine takes it when it starts.
             if (request.Pretend is { } profile)
             {
-                Monitors.Pretend = profile;
-                App.Engine.DisplayChanged();
+                Monitors.Pretend = profile is "" ? null : profile;
+                if (App.Engine.Running) App.Engine.DisplayChanged();
             }
             if (request.Args.Length > 0) return App.Engine.Command(request.Args);
             if (request.Pretend is null) Bring(window);

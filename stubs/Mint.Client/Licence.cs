@@ -6,7 +6,7 @@ namespace Mint.Client;
 public enum LicenceState { NotStarted, Trial, TrialEnded, Expired, Licensed }
 
 /// <summary>A licence held on this PC.</summary>
-public sealed class Licence
+public sealed record Licence
 {
     /// <summary>Versions released up to this date are covered.</summary>
     public DateTime UpdatesUntil { get; init; }
@@ -15,8 +15,8 @@ public sealed class Licence
     public DateTimeOffset? OfflineUntil { get; init; }
 }
 
-/// <summary>What the licence allows now, and why.</summary>
-public sealed class LicenceStatus
+/// <summary>What the licence allows now, and why; two are the same status when their values are.</summary>
+public sealed record LicenceStatus
 {
     public LicenceState State { get; init; }
     public bool CanRun { get; init; }

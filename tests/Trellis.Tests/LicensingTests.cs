@@ -17,17 +17,25 @@ public class LicensingTests
     }
 
     [Fact]
-    public async Task Activating_any_key_leaves_it_refused()
+    public async Task Activating_any_key_leaves_it_refused_without_raising_Changed()
     {
         Licensing.Start(new MintClient());
+        var raised = 0;
+        void Count() => raised++;
+        Licensing.Changed += Count;
+        try
+        {
+            // As the licence page does: the result's status is applied whether it worked or not.
+            // Unchanged, it raises nothing, so the page's redraw does not wipe the refusal.
+            var result = await Licensing.Client.ActivateAsync("TRELLIS-0000-0000-0000", CancellationToken.None);
+            Licensing.Set(result.Status);
 
-        // As the licence page does: the result's status is applied whether it worked or not.
-        var result = await Licensing.Client.ActivateAsync("TRELLIS-0000-0000-0000", CancellationToken.None);
-        Licensing.Set(result.Status);
-
-        Assert.False(result.Success);
-        Assert.NotEqual("", result.Message);
-        Assert.False(Licensing.Full);
+            Assert.False(result.Success);
+            Assert.NotEqual("", result.Message);
+            Assert.False(Licensing.Full);
+            Assert.Equal(0, raised);
+        }
+        finally { Licensing.Changed -= Count; }
     }
 
     [Fact]
@@ -47,9 +55,10 @@ public class LicensingTests
             Assert.False(Licensing.Full);
             Assert.Equal(2, raised);
 
-            // Reload goes back to what the client says.
+            // Reload goes back to what the client says, and tells of it, as after a deactivation.
             Licensing.Reload();
             Assert.Equal(LicenceState.NotStarted, Licensing.Status.State);
+            Assert.Equal(3, raised);
         }
         finally { Licensing.Changed -= Count; }
     }

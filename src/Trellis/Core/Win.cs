@@ -171,7 +171,7 @@ public static class Win
         if (Native.Cloaked(hwnd)) return Why.System;
 
         // tool windows, popups, menus, tooltips
-        bool resizable = (ex & 0x40000) != 0;
+        bool resizable = (style & WS_THICKFRAME) != 0;
         if ((ex & WS_EX_TOOLWINDOW) != 0 || (ex & WS_EX_NOACTIVATE) != 0)            return Why.Popup;
         // An owned window without the resizable bit counts as a popup.
         if (Native.GetWindow(hwnd, 4) != 0 && !resizable)                               return Why.Popup; // owned

@@ -190,7 +190,7 @@ public sealed class WorkspacesPage : PageBase
                     row.Children.Add(Kit.T(item.Target.Maximised ? "(maximised)" : "(exact position)", 12, Kit.Faint));
                 // Typed text is written back first, because Refill rebuilds every row from the
                 // items and would otherwise lose unsaved edits.
-                row.Children.Add(Kit.Link("Remove", () => { KeepTyping(); ws.Items.RemoveAt(index); Refill(); }));
+                row.Children.Add(Kit.Link("Remove", () => { if (!KeepTyping()) return; ws.Items.RemoveAt(index); Refill(); }));
                 foreach (UIElement child in row.Children) ((FrameworkElement)child).Margin = new Thickness(0, 0, 10, 0);
                 row.Margin = new Thickness(0, 0, 0, 8);
                 rows.Children.Add(row);

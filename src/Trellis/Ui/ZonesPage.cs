@@ -72,7 +72,7 @@ public sealed class ZonesPage : PageBase
             Kit.Line_(8d, Kit.T("Gap between zones", 12.5, Kit.Dim, false, false), _gap,
                 Kit.T("px     Margin at the screen edge", 12.5, Kit.Dim, false, false), _margin, Kit.T("px  (at 100% scaling)", 12.5, Kit.Dim, false, false)),
             Kit.Line_(8d, Ux.Main("Save", () => Save(false)), Ux.Main("Save and use on this display", () => Save(true)), Ux.Ghost("Duplicate", Duplicate), Ux.Ghost("Delete layout", Delete)),
-            _note, Ux.Note("Click a zone to select it. Drag a border to move it: every zone on that border moves with it, so they stay edge to edge. Hold Alt while dragging to move only one zone's edge, and drag inside a zone to move it whole: zones may overlap. Zone numbers are what the \"move to zone N\" shortcuts use.")), 16d);
+            _note, Ux.Note("Click a zone to select it. Drag a border to move it: every zone on that border moves with it, so they stay edge to edge. Hold Ctrl while dragging to move only one zone's edge, and drag inside a zone to move it whole: zones may overlap. Zone numbers are what the \"move to zone N\" shortcuts use.")), 16d);
 
         // Moves every child out of the row into a WrapPanel so the "new layout" controls wrap on
         // narrow widths. The list is copied first because children are removed while iterating.
