@@ -153,7 +153,7 @@ WriteLiteral("        <li>    \r\n            <span");
 WriteAttribute("class", Tuple.Create(" class=\"", 1062), Tuple.Create("\"", 1223)
 , Tuple.Create(Tuple.Create("", 1070), Tuple.Create("button", 1070), true)
 , Tuple.Create(Tuple.Create(" ", 1076), Tuple.Create("tab", 1077), true)
-, Tuple.Create(Tuple.Create(" ", 1080), Tuple.Create<System.Object, System.Int32>((tabCount == Model.ActiveTab ? "active" : string.Empty), 1081), false)
+, Tuple.Create(Tuple.Create(" ", 1080), Tuple.Create<System.Object, System.Int32>((tab.Id == Model.ActiveTab ? "active" : string.Empty), 1081), false)
 , Tuple.Create(Tuple.Create(" ", 1137), Tuple.Create<System.Object, System.Int32>((primaryKey.Equals("0") && !tab.Type.Equals("TableColumns") ? "inActive" : string.Empty), 1138), false)
 );
 
@@ -1702,7 +1702,7 @@ WriteLiteral("                            ");
                              if (showDescriptions)
                             {
                                 var strReadOnlyDescription = "";
-                                if (string.IsNullOrEmpty(readOnlyAttr) && string.IsNullOrEmpty(attachment.OriginalName))
+                                if (!IsReadOnlyTable && string.IsNullOrEmpty(attachment.OriginalName))
                                 {
                                     strReadOnlyDescription = "readonly=true";
                                 }
@@ -1730,7 +1730,7 @@ WriteLiteral(" ");
 
     
     #line 340 "..\..\Areas\Admin\Views\Trellis\Partials\Tabs.cshtml"
-                                                                                                    Write(readOnlyAttr);
+                                                                                                    Write(IsReadOnlyTable ? "readonly=true" : string.Empty);
 
     
     #line default

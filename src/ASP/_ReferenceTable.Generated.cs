@@ -450,7 +450,7 @@ WriteLiteral(",\r\n            genericFilterId: ");
 
 
 #line 64 "..\..\Areas\Admin\Views\Trellis\Partials\ReferenceTable.cshtml"
-                        Write(Model.GenericFilterId);
+                        Write(string.IsNullOrEmpty(Model.GenericFilterId) ? "0" : Model.GenericFilterId);
 
 #line default
 #line hidden

@@ -1,4 +1,5 @@
 using System.Web;
+using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.WebPages;
 using RazorGenerator.Mvc;
@@ -10,8 +11,9 @@ namespace Trellis {
         public static void Start() {
             // The engine serves views compiled into this assembly.
             var engine = new PrecompiledMvcEngine(typeof(RazorGeneratorMvcStart).Assembly) {
-                // Automatically enable live reloading of Razor views when the files change
-                UsePhysicalViewsIfNewer = HttpContext.Current.Request.IsLocal
+                // Automatically enable live reloading of Razor views when the files change, in a
+                // development environment; no request exists yet when this runs
+                UsePhysicalViewsIfNewer = HostingEnvironment.IsDevelopmentEnvironment
             };
 
             // Index zero makes it the first engine consulted, ahead of the default Razor engine.

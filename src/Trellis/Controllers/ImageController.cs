@@ -49,8 +49,9 @@ namespace Trellis.Controllers
 			// A null result from ResizeImage means no image could be produced, which gives a 404.
 			if (result != null)
 			{
-				// The result is passed as the content type, with filename as the file path.
-				return File(filename, result);
+				// The result is the resized file, under the images folder; its content type follows
+				// the file name.
+				return File(System.IO.Path.Combine(Server.MapPath("~/site/images"), result), MimeMapping.GetMimeMapping(filename));
 			}
 			else
 			{				

@@ -509,9 +509,8 @@ public sealed class Engine
             var rects = RectsOf(m);
             var zones = t.Zones.Where(z => z >= 0 && z < rects.Length).ToList();
             // If every stored zone is out of range, one zone is still chosen: the first one,
-            // lowered to the last zone that exists. A first zone below zero gives an invalid index
-            // here.
-            if (zones.Count == 0) { zones = new() { Math.Min(t.Zones[0], rects.Length - 1) }; }
+            // lowered to the last zone that exists, or raised to the first when below zero.
+            if (zones.Count == 0) { zones = new() { Math.Max(0, Math.Min(t.Zones[0], rects.Length - 1)) }; }
             return (m, ZoneMath.Union(rects, zones), zones);
         }
         if (t.Rect is { Length: 4 } rr)

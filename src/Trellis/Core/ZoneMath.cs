@@ -102,8 +102,7 @@ public static class ZoneMath
     public static List<int> Grow(Rect[] rects, List<int> have, int dx, int dy)
     {
         Rect u = Union(rects, have);
-        int best = int.MaxValue;
-        var adds = new List<int>();
+        var gaps = new List<(int i, int gap)>();
         for (int i = 0; i < rects.Length; i++)
         {
             if (have.Contains(i)) continue;
@@ -116,11 +115,11 @@ public static class ZoneMath
             int gap = dx > 0 ? z.L - u.R : dx < 0 ? u.L - z.R : dy > 0 ? z.T - u.B : u.T - z.B;
             // Zones overlapping the union by more than 4px lie on it, not beyond it.
             if (gap < -4) continue;           // genuine overlap
-            // A closer zone restarts the list. Zones within 4px of the best distance join it, so a
-            // ragged row of neighbours is added together.
-            if (gap < best - 4) { best = gap; adds = new() { i }; }
-            else if (Math.Abs(gap - best) <= 4) adds.Add(i);
+            gaps.Add((i, gap));
         }
-        return adds;
+        // Zones within 4px of the nearest distance are added, whatever their order, so a ragged
+        // row of neighbours is added together.
+        int best = gaps.Count > 0 ? gaps.Min(g => g.gap) : 0;
+        return gaps.Where(g => g.gap - best <= 4).Select(g => g.i).ToList();
     }
 }

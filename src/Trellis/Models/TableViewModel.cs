@@ -102,7 +102,7 @@ namespace Trellis.Models
                         foreach (var column_ in column.ReferenceTable.Column.Split(','))
                         {
                             var value = DataBinder.Eval(relatedRow, column_.Trim());
-                            keyValue.Append(value.ToString());
+                            keyValue.Append(Convert.ToString(value));
                             keyValue.Append(" - ");
                         }
                         // Drops the trailing " - " separator, so "Smith" and "John" become "Smith

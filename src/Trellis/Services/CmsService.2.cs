@@ -9,7 +9,7 @@ using TableInfo = Valdero.Cms.Models.TableInfo;
 
 namespace Trellis.Services
 {
-    public class CmsService : ICmsService
+    public partial class CmsService : ICmsService
     {
         public string GetColumnValue(dynamic item, string columnNames, TableInfo tableInfo)
         {
@@ -33,12 +33,12 @@ namespace Trellis.Services
                         var obj = item.GetType().GetProperty(tableColumn.ReferenceTable.SingleName).GetValue(item, null);
                         if (obj != null) 
                         {
-                            s = obj.GetType().GetProperty(tableColumn.ReferenceTable.Column).GetValue(obj, null);
+                            s = Convert.ToString(obj.GetType().GetProperty(tableColumn.ReferenceTable.Column).GetValue(obj, null));
                         }
                     }
                     else if (type.Equals("Reflect"))
                     {
-                        s = DataBinder.Eval(item, fieldInfo.Name);
+                        s = Convert.ToString(DataBinder.Eval(item, fieldInfo.Name));
                     }
                     else
                     {
@@ -76,7 +76,7 @@ namespace Trellis.Services
                 {
                     // A name not in the table info goes to data-binding evaluation, which also
                     // accepts dotted property paths.
-                    s = DataBinder.Eval(item, columnName).ToString();
+                    s = Convert.ToString(DataBinder.Eval(item, columnName));
                 }
                 sb.Append(s);
                 sb.Append(" - ");
@@ -84,7 +84,7 @@ namespace Trellis.Services
             // Each value is followed by the three-character " - " separator, so trimming three
             // removes only the last one: "A - B - " becomes "A - B". No columns gives an empty
             // string.
-            if (sb.Length > 3)
+            if (sb.Length >= 3)
             {
                 sb.Length -= 3;
             }

@@ -115,7 +115,7 @@ namespace Trellis.Services {
 		private void MakeFilter(string filter, TableInfo tableInfo, Dictionary<string, FilterField> filterDictionary, StringBuilder paramStringBuilder, List<object> paramValues, ref int paramCount) {
 			// A filter like "A=1.AND.B<>2" yields two fields. Each item is tried with "=" first;
 			// only when that does not give exactly two parts is "<>" used and the field marked as
-			// an exclusion.
+			// an exclusion. An item that gives two parts neither way is skipped.
 			var filters = filter.Split(new[] { ".AND." }, StringSplitOptions.None);
 
 			foreach (var filterItem in filters) {
@@ -124,6 +124,9 @@ namespace Trellis.Services {
 				if (parameters.Length != 2) {
 					parameters = filterItem.Split(new[] { "<>" }, StringSplitOptions.None);
 					exclude = true;
+				}
+				if (parameters.Length != 2) {
+					continue;
 				}
 
 				var key = parameters[0].Trim();
@@ -137,17 +140,22 @@ namespace Trellis.Services {
 
 			// Parameter numbers continue from the incoming paramCount, so earlier placeholders
 			// keep their numbers and each @n matches paramValues at the same position.
-			var totalCount = filterDictionary.Count + paramCount;
+			var firstCount = paramCount;
 
 			foreach (var filterField in filterDictionary) {
 				var key = filterField.Key;
 				var column = tableInfo.Columns.FirstOrDefault(j => j.Name.Equals(key));
 
-				var value = GetValue(column, filterField.Value.Value);
+				var value = column != null ? GetValue(column, filterField.Value.Value) : null;
 
 				if (value != null) {
 					paramValues.Add(value);
 
+					// With start 0 and two fields the result is "A=@0 AND B<>@1". A field with no
+					// column, or whose value converts to null, is skipped and adds no " AND ".
+					if (paramCount > firstCount) {
+						paramStringBuilder.Append(" AND ");
+					}
 					paramStringBuilder.Append(filterField.Key);
 
 					if (filterField.Value.Exclude) {
@@ -158,12 +166,6 @@ namespace Trellis.Services {
 
 					paramStringBuilder.Append("@" + paramCount);
 					paramCount++;
-					// With start 0 and two fields the result is "A=@0 AND B<>@1". A field whose
-					// value converts to null is skipped without advancing paramCount, which can
-					// leave a trailing " AND ".
-					if (paramCount < totalCount) {
-						paramStringBuilder.Append(" AND ");
-					}
 				}
 			}
 		}
@@ -180,6 +182,8 @@ namespace Trellis.Services {
 			int whereClauseParamCount = paramCount;
 			MakeHiddenValuesWhereClause(tableInfo, whereClause, paramValues, ref whereClauseParamCount);
 			if (whereClauseParamCount > paramCount) {
+				// The clause so far may be OR-joined search terms, so it is bracketed before the AND.
+				paramStringBuilder.Insert(0, "(").Append(")");
 				paramStringBuilder.Append(" AND ");
 				paramStringBuilder.Append(whereClause.ToString());
 				paramCount = whereClauseParamCount;
@@ -196,36 +200,27 @@ namespace Trellis.Services {
 			// OR-ed inside NOT (...), so a row matching any hidden value is excluded.
 			var hideableColumns = tableInfo.Columns.Where(i => i.HideValues != null);
 			if (hideableColumns.Any()) {
-				var length = hideableColumns.Count();
-				var i1 = 0;
+				var firstCount = paramCount;
 
 				whereClause.Append(" NOT (");
 
 				foreach (var c in hideableColumns) {
 					var values = c.HideValues.Split(new[] { ',' });
-					var length2 = values.Count();
-					var i2 = 0;
 					foreach (var v in values) {
 						var value = GetValue(c, v);
 
 						if (value != null) {
 							paramValues.Add(value);
 
+							// Only kept values are joined, so a value that does not convert
+							// leaves no stray " OR ".
+							if (paramCount > firstCount) {
+								whereClause.Append(" OR ");
+							}
 							whereClause.Append(c.Name + "=");
 							whereClause.Append("@" + paramCount);
 							paramCount++;
-							i2++;
-
-							// The separator is decided by the count of kept values against the
-							// full list length, so skipped values can leave a trailing " OR ".
-							if (i2 < length2) {
-								whereClause.Append(" OR ");
-							}
 						}
-					}
-					i1++;
-					if (i1 < length) {
-						whereClause.Append(" OR ");
 					}
 				}
 

@@ -126,7 +126,7 @@ namespace Trellis.Services
                             if (referenceColumnValue != null)
                             {
                                 var referenceValue = referenceColumnValue.GetType().GetProperty(columnDetails.ReferenceTable.Column).GetValue(referenceColumnValue, null);
-                                displayValueOfReferenceField = referenceValue.ToString();
+                                displayValueOfReferenceField = Convert.ToString(referenceValue);
                             }
 
                         }

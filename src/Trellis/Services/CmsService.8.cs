@@ -91,9 +91,10 @@ namespace Trellis.Services
 
                 if (filterId == 0)
                 {
-                    // With no filter chosen, the first filter value is used. This throws when the
-                    // filter has no values, because FirstOrDefault returns null.
-                    filterId = filterInfo.FilterValues.FirstOrDefault().Id;
+                    // With no filter chosen, the first filter value is used; a filter with no
+                    // values keeps 0.
+                    var firstValue = filterInfo.FilterValues.FirstOrDefault();
+                    filterId = firstValue != null ? firstValue.Id : 0;
                 }
 
                 // The parameter index continues after the hidden-value parameters so that @n lines
@@ -113,9 +114,9 @@ namespace Trellis.Services
                 // filter clause, before paging, so this is a full scan of the filtered table.
                 foreach (dynamic item in query.Where(whereClause_, whereValues_))
                 {
-                    var value = DataBinder.Eval(item, columnName);
-                    // Throws when the column value is null or an empty string.
-                    referenceTable.AlfaIndexes.Add(value.ToString().Substring(0, 1).ToUpper());
+                    string value = Convert.ToString(DataBinder.Eval(item, columnName));
+                    // A null or empty value still counts as a row, but gives no letter.
+                    referenceTable.AlfaIndexes.Add(value.Length > 0 ? value.Substring(0, 1).ToUpper() : string.Empty);
                 }
 
                 // TotalRows first counts all filtered rows, and is overwritten below when a letter
@@ -126,15 +127,15 @@ namespace Trellis.Services
                 {
                     // The letter filter is applied to the unfiltered query, so the hidden-value
                     // and group filter clause is added again further down; the count taken here
-                    // does not include that clause.
+                    // applies that clause too.
                     query = query.Where(columnName + ".StartsWith(@0)", referenceTable.PageIndexAlfa);
-                    referenceTable.TotalRows = query.Count();
+                    referenceTable.TotalRows = query.Where(whereClause_, whereValues_).Count();
                 }
 
                 // Sorting before Distinct keeps the letters in order; Distinct preserves the
                 // first-seen order of the sorted list.
                 referenceTable.AlfaIndexes.Sort();
-                referenceTable.AlfaIndexes = referenceTable.AlfaIndexes.Distinct().ToList();
+                referenceTable.AlfaIndexes = referenceTable.AlfaIndexes.Distinct().Where(i => i.Length > 0).ToList();
             }
 
             query = query.Where(whereClause_, whereValues_).OrderBy(orderByClause);

@@ -165,6 +165,7 @@ namespace Trellis.Services
                     if (authorization == null)
                     {
                         authorization = new Authorization { CreatedOn = DateTime.Now, AspNetUserId = userProfileId };
+                        authorizationsRepository_.Add(authorization);
                         resetId = userProfileId;
                     }
                 }
@@ -180,6 +181,7 @@ namespace Trellis.Services
                     if (authorization == null)
                     {
                         authorization = new Authorization { CreatedOn = DateTime.Now, RoleId = roleId };
+                        authorizationsRepository_.Add(authorization);
                         resetId = roleId;
                     }
                 }
@@ -540,7 +542,7 @@ namespace Trellis.Services
         {
             // The row is positions start+1 through end. With position 5 and 4 columns, start is 4
             // and end is 8, so positions 5 to 8 are deleted.
-            var startGridPosition = (int)Math.Floor((double)position / gridColumns) * gridColumns;
+            var startGridPosition = (int)Math.Floor((double)(position - 1) / gridColumns) * gridColumns;
             var endGridPosition = (int)Math.Ceiling((double)position / gridColumns) * gridColumns;
             var queryable = attachmentsRepository_.AsQueryable();
 
@@ -597,7 +599,7 @@ namespace Trellis.Services
         {
             // This uses the same row bounds as ImageSetGridDeleteRow, so it checks exactly the
             // slots that a row delete would remove.
-            var startGridPosition = (int)Math.Floor((double)position / gridColumns) * gridColumns;
+            var startGridPosition = (int)Math.Floor((double)(position - 1) / gridColumns) * gridColumns;
             var endGridPosition = (int)Math.Ceiling((double)position / gridColumns) * gridColumns;
 
             var exists = attachmentsRepository_.AsQueryable().Any(i => i.ImageSetId == imageSetId && i.Position > startGridPosition && i.Position <= endGridPosition);

@@ -53,9 +53,9 @@ namespace Trellis.Services
             }
 
 
-            // A row counts as new only when its key is int 0 or an empty or null string. Any other
+            // A row counts as new only when its key is null, int 0 or an empty string. Any other
             // key type always goes to the update branch.
-            if (primaryKey is int && primaryKey == 0 || primaryKey is string && string.IsNullOrEmpty(primaryKey))
+            if (primaryKey == null || primaryKey is int && primaryKey == 0 || primaryKey is string && string.IsNullOrEmpty(primaryKey))
             {
                 //add
                 isNew = true;

@@ -99,6 +99,9 @@ public sealed class RulesPage : PageBase
 
     bool Collect()
     {
+        // Every row is copied back, even after a bad one, so a rebuild keeps the typing in the
+        // rows below it; the first bad zone is reported.
+        var ok = true;
         foreach (var (rule, on, exe, title, editor) in _editors)
         {
             rule.Enabled = on.IsChecked == true;
@@ -108,11 +111,11 @@ public sealed class RulesPage : PageBase
             // Rect is treated the same as text that will not parse.
             if (!editor.Apply(rule.Target) || (rule.Target.Zones.Count == 0 && rule.Target.Rect == null))
             {
-                Say($"The zone for {(rule.Exe == "" ? "the new rule" : rule.Exe)} must be a number, or several joined with + (2+3).", true);
-                return false;
+                if (ok) Say($"The zone for {(rule.Exe == "" ? "the new rule" : rule.Exe)} must be a number, or several joined with + (2+3).", true);
+                ok = false;
             }
         }
-        return true;
+        return ok;
     }
 
     void Save()
