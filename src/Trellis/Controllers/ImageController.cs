@@ -45,13 +45,14 @@ namespace Trellis.Controllers
 				cropHeight = attachmentInfo.CropHeight;
 			}
 
-			string result = Images.ResizeImage(Server.MapPath("~/site/images"), widthStr, heightStr, options, filename, cropX, cropY, cropWidth, cropHeight);
+			var imageDir = Server.MapPath("~/site/images");
+			string result = Images.ResizeImage(imageDir, widthStr, heightStr, options, filename, cropX, cropY, cropWidth, cropHeight);
 			// A null result from ResizeImage means no image could be produced, which gives a 404.
 			if (result != null)
 			{
 				// The result is the resized file, under the images folder; its content type follows
 				// the file name.
-				return File(System.IO.Path.Combine(Server.MapPath("~/site/images"), result), MimeMapping.GetMimeMapping(filename));
+				return File(System.IO.Path.Combine(imageDir, result), MimeMapping.GetMimeMapping(filename));
 			}
 			else
 			{				
