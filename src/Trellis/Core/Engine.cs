@@ -122,7 +122,7 @@ public sealed class Engine
         }
         var layout = Layouts.FirstOrDefault(l => l.Id == id)
                      ?? Layouts.FirstOrDefault()
-                     ?? new ZoneLayout { Name = "Whole screen", Zones = new() { new(0, 0, 10000, 10000) } };
+                     ?? new ZoneLayout { Name = "Whole screen", Zones = new() { new(0, 0, ZoneLayout.Full, ZoneLayout.Full) } };
         return layout;
     }
 

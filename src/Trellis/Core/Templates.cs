@@ -10,8 +10,8 @@ public static class Templates
         ("Halves",       () => Grid(2, 1)),
         ("Thirds",       () => Grid(3, 1)),
         ("Quarters",     () => Grid(2, 2)),
-        ("Wide centre",  () => new List<Zone> { new(0, 0, 2500, 10000), new(2500, 0, 5000, 10000), new(7500, 0, 2500, 10000) }),
-        ("Main and stack", () => new List<Zone> { new(0, 0, 6500, 10000), new(6500, 0, 3500, 3333), new(6500, 3333, 3500, 3334), new(6500, 6667, 3500, 3333) }),
+        ("Wide centre",  () => new List<Zone> { new(0, 0, 2500, F), new(2500, 0, 5000, F), new(7500, 0, 2500, F) }),
+        ("Main and stack", () => new List<Zone> { new(0, 0, 6500, F), new(6500, 0, 3500, 3333), new(6500, 3333, 3500, 3334), new(6500, 6667, 3500, 3333) }),
         ("Two rows",     () => Grid(1, 2)),
         ("Grid 3 × 2",   () => Grid(3, 2)),
     };

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Trellis.Core;
 
 namespace Trellis.Core;
 
@@ -18,10 +17,10 @@ public static class ZoneMath
             // Entries at or below 0 touch the work-area edge and take the margin. Interior edges
             // take half the gap, rounded up on the leading side, so that neighbours end up exactly
             // gap apart. For example, gap 5 gives +3 here and -2 on the facing edge.
-            int l = z.X <= 0 ? w.L + margin : w.L + (int)Math.Round((double)z.X * w.W / 10000.0) + (gap + 1) / 2;
-            int t = z.Y <= 0 ? w.T + margin : w.T + (int)Math.Round((double)z.Y * w.H / 10000.0) + (gap + 1) / 2;
-            int r = z.Right >= 10000 ? w.R - margin : w.L + (int)Math.Round((double)z.Right * w.W / 10000.0) - gap / 2;
-            int b = z.Bottom >= 10000 ? w.B - margin : w.T + (int)Math.Round((double)z.Bottom * w.H / 10000.0) - gap / 2;
+            int l = z.X <= 0 ? w.L + margin : w.L + (int)Math.Round((double)z.X * w.W / ZoneLayout.Full) + (gap + 1) / 2;
+            int t = z.Y <= 0 ? w.T + margin : w.T + (int)Math.Round((double)z.Y * w.H / ZoneLayout.Full) + (gap + 1) / 2;
+            int r = z.Right >= ZoneLayout.Full ? w.R - margin : w.L + (int)Math.Round((double)z.Right * w.W / ZoneLayout.Full) - gap / 2;
+            int b = z.Bottom >= ZoneLayout.Full ? w.B - margin : w.T + (int)Math.Round((double)z.Bottom * w.H / ZoneLayout.Full) - gap / 2;
             // Forcing at least 1px of width and height keeps a zone non-empty when gaps or margins
             // exceed its span. Without it, Union and Area would treat the zone as absent.
             return new Rect(l, t, Math.Max(r, l + 1), Math.Max(b, t + 1));

@@ -64,7 +64,7 @@ public sealed class Osd : Window
         // another DPI can resize the window.
         for (int attempt = 0; attempt < 2; attempt++)
         {
-            Native.SetWindowPos(_hwnd, Native.HWND_TOPMOST, m.Work.Cx - size.W / 2, m.Work.B - size.H - m.Px(56), 0, 0, 17u); // no-size, no-activate
+            Native.SetWindowPos(_hwnd, Native.HWND_TOPMOST, m.Work.Cx - size.W / 2, m.Work.B - size.H - m.Px(56), 0, 0, Native.SWP_NOSIZE | Native.SWP_NOACTIVATE);
             Native.GetWindowRect(_hwnd, out size);
         }
 

@@ -156,7 +156,7 @@ public static class Ux
     {
         var h = new System.Windows.Interop.WindowInteropHelper(w).EnsureHandle();
         // Transparent, tool window, no-activate and layered extended styles.
-        var ex = Native.ExStyle(h) | 0x20L | 0x80L | 0x08000000L | 0x80000L;
+        var ex = Native.ExStyle(h) | 0x20L | Native.WS_EX_TOOLWINDOW | Native.WS_EX_NOACTIVATE | 0x80000L;
         // Index -20 selects the extended style.
         Native.SetWindowLongPtr(h, -20, (nint)ex);
         return h;

@@ -17,7 +17,7 @@ public sealed class ZoneEditor : Border
     /// Layout coordinates run 0..F on both axes whatever the pixel size; Sx and Sy map them to
     /// canvas pixels, so F is the full width or height of the screen.
     /// </summary>
-    private const int F = 10000;
+    private const int F = ZoneLayout.Full;
     private const int MinSize = 400;
     private const int Step = 50;
 

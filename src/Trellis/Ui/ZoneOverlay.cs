@@ -83,7 +83,7 @@ public sealed class ZoneOverlay : Window
 
             // Position first; reading the window's reported DPI afterwards keeps the scale honest even on a scaled monitor.
             for (int attempt = 0; attempt < 2; attempt++)
-                Native.SetWindowPos(_hwnd, Native.HWND_TOPMOST, m.Work.L, m.Work.T, m.Work.W, m.Work.H, 16u); // no-activate
+                Native.SetWindowPos(_hwnd, Native.HWND_TOPMOST, m.Work.L, m.Work.T, m.Work.W, m.Work.H, Native.SWP_NOACTIVATE);
             // The DPI reported for the window is used once it has moved, because WPF may rescale
             // on crossing monitors; zero falls back to the monitor's value.
             var reported = Native.GetDpiForWindow(_hwnd);
