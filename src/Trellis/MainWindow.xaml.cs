@@ -1,25 +1,21 @@
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using WpfBrush = System.Windows.Media.Brush;
 using Mint.Client;
 using Trellis.Ui;
-using Kit = Trellis.Ui.Kit;
-using UiPage = Trellis.Ui.PageBase;
 
 namespace Trellis;
 
 public sealed class MainWindow : Window
 {
-    readonly Dictionary<string, UiPage> _pages = new();
+    readonly Dictionary<string, PageBase> _pages = new();
     readonly Dictionary<string, RadioButton> _nav = new();
     readonly ScrollViewer _scroll;
     readonly TextBlock _title, _status, _licence, _pause;
     readonly System.Windows.Shapes.Ellipse _statusDot;
-    UiPage _current;
+    PageBase _current;
     bool _refreshing;
     public bool Quitting;
 
@@ -206,7 +202,7 @@ public sealed class MainWindow : Window
     /// <summary>
     /// An expired licence without full access shows a fixed heading in place of the page title.
     /// </summary>
-    static string TitleFor(UiPage page) =>
+    static string TitleFor(PageBase page) =>
         Licensing.Full || Licensing.Status.State != LicenceState.Expired ? page.Title : "Trial ended";
 
     /// <summary>
@@ -251,7 +247,7 @@ public sealed class MainWindow : Window
         _current.Shown();
     }
 
-    void AddPage(string key, string glyph, UiPage page)
+    void AddPage(string key, string glyph, PageBase page)
     {
         _pages[key] = page;
         var rb = new RadioButton

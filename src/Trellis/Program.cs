@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
-using System.Net.Http;
 using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Principal;

@@ -1641,17 +1641,17 @@ public sealed class Engine
     /// SystemEvents call on their own thread, so the work is moved to the UI thread.
     /// </summary>
     private void OnDisplay(object? sender, EventArgs e) => _ui.BeginInvoke(DisplaySoon);
-    private void OnSession(object? sender, Microsoft.Win32.SessionSwitchEventArgs e)
+    private void OnSession(object? sender, SessionSwitchEventArgs e)
     {
         // Coming back from the lock screen, or a console or remote connection.
-        if (e.Reason is Microsoft.Win32.SessionSwitchReason.SessionUnlock
-            or Microsoft.Win32.SessionSwitchReason.ConsoleConnect or Microsoft.Win32.SessionSwitchReason.RemoteConnect)
+        if (e.Reason is SessionSwitchReason.SessionUnlock
+            or SessionSwitchReason.ConsoleConnect or SessionSwitchReason.RemoteConnect)
         {
             _ui.BeginInvoke(DisplaySoon);
         }
     }
-    private void OnPower(object? sender, Microsoft.Win32.PowerModeChangedEventArgs e) =>
-        _ui.BeginInvoke(() => Power(e.Mode == Microsoft.Win32.PowerModes.Suspend, e.Mode == Microsoft.Win32.PowerModes.Resume));
+    private void OnPower(object? sender, PowerModeChangedEventArgs e) =>
+        _ui.BeginInvoke(() => Power(e.Mode == PowerModes.Suspend, e.Mode == PowerModes.Resume));
 
     /// <summary>
     /// Asleep, the displays are powered down and Windows sweeps the windows off them.
@@ -1831,7 +1831,7 @@ public sealed class Engine
         // Reading does not need a licence.
         if (a[0] == "status")
         {
-            return System.Text.Json.JsonSerializer.Serialize(new
+            return JsonSerializer.Serialize(new
             {
                 allowed = Allowed(), running = Running, paused = Cfg.Paused,
                 hooks = HookCount, hotkeys = HotkeysHeld, hotkeyWindow = HotkeyWindow.ToString(),
@@ -1925,7 +1925,7 @@ public sealed class Engine
                     list.Add(new { hwnd = h.ToString(), why = why.ToString(), exe = w.ExeName, cls = w.Class, rect = Native.Visible(h).ToString() });
                     return true;
                 }, 0);
-                return System.Text.Json.JsonSerializer.Serialize(list);
+                return JsonSerializer.Serialize(list);
             }
 
             case "layout":

@@ -177,7 +177,7 @@ public sealed class LicencePage : PageBase
                  "workspaces are kept.",
         };
 
-        var parts = new System.Collections.Generic.List<string>();
+        var parts = new List<string>();
         if (status.Licence is not null)
         {
             parts.Add($"Covers versions released until {status.Licence.UpdatesUntil:d MMM yyyy}.");

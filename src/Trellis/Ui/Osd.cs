@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Trellis.Core;
-using Math = System.Math;
 
 namespace Trellis.Ui;
 

@@ -59,7 +59,7 @@ public static class Ux
         var dlg = new Window
         {
             Title = title, Width = width, SizeToContent = SizeToContent.Height, ResizeMode = ResizeMode.NoResize,
-            Background = Kit.Bg, FontFamily = new System.Windows.Media.FontFamily("Segoe UI"), WindowStartupLocation = WindowStartupLocation.CenterOwner,
+            Background = Kit.Bg, FontFamily = new FontFamily("Segoe UI"), WindowStartupLocation = WindowStartupLocation.CenterOwner,
             ShowInTaskbar = false, UseLayoutRounding = true,
             Content = new Border { Padding = new Thickness(22), Child = content },
         };
@@ -130,12 +130,12 @@ public static class Ux
 
         foreach (var info in wins)
         {
-            var row = new Border { Padding = new Thickness(10, 7, 10, 7), CornerRadius = new CornerRadius(6), Background = System.Windows.Media.Brushes.Transparent, Cursor = Cursors.Hand };
+            var row = new Border { Padding = new Thickness(10, 7, 10, 7), CornerRadius = new CornerRadius(6), Background = Brushes.Transparent, Cursor = Cursors.Hand };
             row.Child = Kit.Stack(1,
                 Kit.T(info.ExeName, 13, bold: true),
                 Kit.T(info.Title == "" ? "(no title)" : info.Title, 12, Kit.Dim));
             row.MouseEnter += (_, _) => row.Background = Kit.Panel2;
-            row.MouseLeave += (_, _) => row.Background = System.Windows.Media.Brushes.Transparent;
+            row.MouseLeave += (_, _) => row.Background = Brushes.Transparent;
             // Each row captures its own info, so the click returns that window even after the list
             // is rebuilt.
             row.MouseLeftButtonUp += (_, _) => { picked = info; w.Close(); };
