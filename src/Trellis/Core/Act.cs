@@ -17,6 +17,6 @@ public enum Act
     SaveWorkspace,
     // Stop trellis acting on anything until resumed.
     Pause,
-    // Open the settings window.
+    // Open the zone editor.
     OpenEditor,
 }

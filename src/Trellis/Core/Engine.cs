@@ -120,10 +120,9 @@ public sealed class Engine
             id = Db.Assigned(Monitors.ProfileKey, m.Key) ?? Db.AssignedAnywhere(m.Key) ?? 0;
             _assigned[key] = id;
         }
-        var layout = Layouts.FirstOrDefault(l => l.Id == id)
-                     ?? Layouts.FirstOrDefault()
-                     ?? new ZoneLayout { Name = "Whole screen", Zones = new() { new(0, 0, ZoneLayout.Full, ZoneLayout.Full) } };
-        return layout;
+        return Layouts.FirstOrDefault(l => l.Id == id)
+               ?? Layouts.FirstOrDefault()
+               ?? new ZoneLayout { Name = "Whole screen", Zones = new() { new(0, 0, ZoneLayout.Full, ZoneLayout.Full) } };
     }
 
     public Rect[] RectsOf(Mon m) => ZoneMath.Rects(LayoutOf(m), m);
@@ -286,9 +285,9 @@ public sealed class Engine
     {
         if (why == Why.Elevated)
         {
-            const string n = "Windows does not let Trellis move this window: its app runs as administrator. Settings has a \"Run Trellis as administrator\" option.";
-            Say?.Invoke(n);
-            return n;
+            const string message = "Windows does not let Trellis move this window: its app runs as administrator. Settings has a \"Run Trellis as administrator\" option.";
+            Say?.Invoke(message);
+            return message;
         }
         return why switch
         {
@@ -337,7 +336,7 @@ public sealed class Engine
             var all = Layouts;
             var index = a == Act.NextLayout
                 ? (all.FindIndex(l => l.Id == LayoutOf(mon).Id) + 1) % all.Count
-                : (int)a - (int)Act.Layout1;
+                : a - Act.Layout1;
             if (index >= all.Count) { return "no such layout"; }
             SetLayout(mon, all[index].Id);
             Say?.Invoke($"{all[index].Name}  ·  display {mon.Index}");
@@ -609,7 +608,7 @@ public sealed class Engine
         SetKeyHook(false);
         // The hooks are already removed at this point, so letting the delegate go no longer leaves
         // Windows calling a freed callback.
-        _proc = null!; // keep the delegate alive until the hooks are gone
+        _proc = null;
     }
 
     private void OnEvent(IntPtr hook, uint ev, IntPtr hwnd, int idObject, int idChild, uint thread, uint time)
@@ -853,11 +852,11 @@ public sealed class Engine
         }
         if (d.Linked.Count == 0) { return; }
 
-        // Live updates at most every 16 ms; the final pass always runs.
-        long now_ = Environment.TickCount64;
-        // Live updates of partners are limited to one every 16 ms, about one per frame at 60 Hz.
-        if (!final && now_ - d.LinkedAt < 16) { return; }
-        d.LinkedAt = now_;
+        long at = Environment.TickCount64;
+        // Live updates of partners are limited to one every 16 ms, about one per frame at 60 Hz;
+        // the final pass always runs.
+        if (!final && at - d.LinkedAt < 16) { return; }
+        d.LinkedAt = at;
 
         // The edge the partner shares, measured from where the dragged window's edge is now.
         foreach (var (hwnd, edge, gap, orig) in d.Linked)
@@ -998,15 +997,13 @@ public sealed class Engine
             // "Resume Trellis" keeps a working shortcut even while paused, or you
             // could never switch it back on from the keyboard.
             if (!run && a != Act.Pause) { continue; }
-            var act = a;
-            defs.Add((a.ToString(), Cfg.HotkeyFor(a), () => Do(act)));
+            defs.Add((a.ToString(), Cfg.HotkeyFor(a), () => Do(a)));
         }
         if (run)
         {
             foreach (var w in Db.Workspaces().Where(w => w.Hotkey != ""))
             {
-                var id = w.Id;
-                defs.Add(("Workspace:" + id, w.Hotkey, () => OpenWorkspace(id)));
+                defs.Add(("Workspace:" + w.Id, w.Hotkey, () => OpenWorkspace(w.Id)));
             }
         }
 
@@ -1534,7 +1531,6 @@ public sealed class Engine
                 if (_run != run || !Running) { return; }
                 try
                 {
-                    // Waiting before starting: the window can appear before Launch returns.
                     var p = new Pending(item, run, Environment.TickCount64 + Math.Clamp(Cfg.LaunchTimeout, 5, 300) * 1000L);
                     // The item is added to the pending list before launching, because the window
                     // can appear before Launch returns. If the launch fails, it is removed again.

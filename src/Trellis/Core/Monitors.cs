@@ -62,7 +62,7 @@ public static class Monitors
     /// Index is 1-based, so Index % Count is the list position of the next display. With 3
     /// displays, Index 3 gives 0 and wraps to the first.
     /// </summary>
-    public static Mon Next(Mon m) => All[(m.Index) % All.Count];
+    public static Mon Next(Mon m) => All[m.Index % All.Count];
 
     private static List<Mon> Read()
     {

@@ -220,7 +220,7 @@ public sealed class LicencePage : PageBase
     {
         try
         {
-            using Process? _ = Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true })?.Dispose();
         }
         catch (Exception ex)
         {

@@ -83,12 +83,12 @@ public sealed class WorkspacePicker : Window
             if (e.Key == Key.Down) { Select(_index + 1); return; }
             if (e.Key == Key.Up) { Select(_index - 1); return; }
             // The count check guards the empty list, where _index stays 0 and there is no row.
-            if (e.Key == Key.Enter && _rows.Count > 0) { var ws = _rows[_index].Item1; Close(); open(ws); return; }
+            if (e.Key == Key.Enter && _rows.Count > 0) { var ws = _rows[_index].Item; Close(); open(ws); return; }
             // Digits beyond the row count are ignored; only D1–D9 on the main row are handled, not
             // the number pad.
             if (e.Key >= Key.D1 && e.Key <= Key.D9 && e.Key - Key.D1 < _rows.Count)
             {
-                var ws = _rows[(int)(e.Key - Key.D1)].Item1;
+                var ws = _rows[e.Key - Key.D1].Item;
                 Close();
                 open(ws);
             }

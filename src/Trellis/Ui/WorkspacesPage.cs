@@ -121,7 +121,7 @@ public sealed class WorkspacesPage : PageBase
         if (ws.Hotkey != "")
             // Red means the shortcut could not be registered.
             left.Children.Add(Kit.Tag(ws.Hotkey,
-                E.HotkeyState.TryGetValue("Workspace:" + ws.Id, out var got) && !got.Item2 ? Kit.Bad : Kit.Accent));
+                E.HotkeyState.TryGetValue("Workspace:" + ws.Id, out var got) && !got.Ok ? Kit.Bad : Kit.Accent));
         header.Children.Add(left);
 
         var names = string.Join("   ·   ", ws.Items.Select(i => i.Name + " → " + i.Target.ZoneText));

@@ -41,10 +41,10 @@ public sealed class ZonesPage : PageBase
         _summary = Kit.T("", 12.5, Kit.Dim, false, true);
         _selected = Kit.T("", 12.5, Kit.Dim, false, false);
 
-        _templates.SetOptions(Templates.All.Select(t => (t.Item1, (Brush?)null)), -1);
+        _templates.SetOptions(Templates.All.Select(t => (t.Name, (Brush?)null)), -1);
         // Resets the picker to no selection after each pick, so choosing the same template again
         // still fires Picked.
-        _templates.Picked += i => { NewLayout(Templates.All[i].Item1, Templates.All[i].Item2()); _templates.Select(-1); };
+        _templates.Picked += i => { NewLayout(Templates.All[i].Name, Templates.All[i].Make()); _templates.Select(-1); };
         _editor.Edited += () => _selected.Text = _editor.Selected >= 0 ? $"Zone {_editor.Selected + 1} selected" : "";
 
         var space = Kit.Line_(8d, Kit.T("New layout from", 12.5, Kit.Dim, false, false), _templates, Kit.T("or a grid of", 12.5, Kit.Dim, false, false), _columns,
@@ -148,8 +148,7 @@ public sealed class ZonesPage : PageBase
             line.Children.Add(Kit.Stack(1d, Kit.T(l.Name, 13.5, null, true, false),
                 Kit.T(l.Zones.Count switch { 1 => "1 zone", var n => n + " zones" }, 12d, Kit.Dim, false, false)));
             row.Child = line;
-            // Copies the loop variable so each row's handler loads its own layout.
-            var pick = l; row.MouseLeftButtonUp += delegate { Load(pick); Shown(); };
+            row.MouseLeftButtonUp += delegate { Load(l); Shown(); };
             _list.Children.Add(row);
         }
 
