@@ -28,7 +28,7 @@ public sealed class MainWindow : Window
             Padding = new(26, 0, 14, 0),
         };
         _title = Kit.T("", 22, bold: true);
-        _status = Kit.T("Starting…", 12, Kit.Dim, false, true);
+        _status = Kit.T("Starting…", 12, Kit.Dim, wrap: true);
         _licence = Kit.T("", 12, Kit.Dim, bold: true);
         _pause = Kit.Link("Pause", () => App.Engine.SetPaused(!App.Engine.Cfg.Paused));
         _statusDot = Kit.Dot(Kit.Grey, 9);

@@ -12,13 +12,7 @@ namespace Trellis.Ui;
 /// <summary>The Licence page: status, activation, update, and the terms.</summary>
 public sealed class LicencePage : PageBase
 {
-    public override string Title
-    {
-        get
-        {
-            return "Licence";
-        }
-    }
+    public override string Title => "Licence";
 
     private readonly TextBlock _state;
     private readonly TextBlock _message;
@@ -75,7 +69,7 @@ public sealed class LicencePage : PageBase
         _manage = Btn("Manage licence online");
 
         _key.Margin = new Thickness(0, 0, 10, 0);
-        _keyPanel = Kit.Stack(12f,
+        _keyPanel = Kit.Stack(12,
             Kit.T("Enter the licence key from your purchase email to use Trellis on this PC.", 13, Kit.Dim, wrap: true),
             Line(_key, _activate, _buy));
         // Set after the panel is built, so this caption replaces the one given to Btn for the
@@ -110,7 +104,7 @@ public sealed class LicencePage : PageBase
             HorizontalAlignment = HorizontalAlignment.Left,
         };
         export.Click += (_, _) => SettingsPage.Export(_exportNote);
-        _exportCard = Kit.Titled("Your layouts and workspaces", Kit.Stack(10f,
+        _exportCard = Kit.Titled("Your layouts and workspaces", Kit.Stack(10,
             Kit.T(
                 "Everything you set up is still here. Save it to a file to keep a copy; it can be " +
                 "imported again once Trellis has a licence.",
@@ -118,11 +112,11 @@ public sealed class LicencePage : PageBase
             export,
             _exportNote));
 
-        Content = Kit.Stack(14f,
-            Kit.Card(Kit.Stack(8f, _state, _message, _detail)),
-            Kit.Card(Kit.Stack(12f, _keyPanel, _ownerPanel, _note)),
+        Content = Kit.Stack(14,
+            Kit.Card(Kit.Stack(8, _state, _message, _detail)),
+            Kit.Card(Kit.Stack(12, _keyPanel, _ownerPanel, _note)),
             _exportCard,
-            Kit.Titled("How the licence works", Kit.Stack(10f,
+            Kit.Titled("How the licence works", Kit.Stack(10,
                 Kit.T(
                     "Trellis needs a licence. The 14-day trial has everything; when it ends without a " +
                     "licence, Trellis stops: its shortcuts and window hooks are removed, so Windows' own " +
@@ -134,7 +128,7 @@ public sealed class LicencePage : PageBase
                     "A licence is a one-time purchase for one PC and covers every version released in the " +
                     "following 12 months. The version you have keeps working after that.",
                     12.5, Kit.Dim, wrap: true))),
-            Kit.Titled("Updates", Kit.Stack(12f, _updateText, Line(_updateCheck, _install))));
+            Kit.Titled("Updates", Kit.Stack(12, _updateText, Line(_updateCheck, _install))));
 
         _updateText.Text = $"You have version {Licensing.Version}.";
         _install.Visibility = Visibility.Collapsed;

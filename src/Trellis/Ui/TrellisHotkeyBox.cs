@@ -14,7 +14,7 @@ public sealed class HotkeyBox : TextBox
 
     public event Action? Picked;
 
-    public HotkeyBox(string hotkey, double width = 190d)
+    public HotkeyBox(string hotkey, double width = 190)
     {
         Style = (Style?)Application.Current.FindResource(typeof(TextBox));
         Width = width; IsReadOnly = true; Cursor = Cursors.Hand; VerticalAlignment = VerticalAlignment.Center;
@@ -55,8 +55,8 @@ public sealed class HotkeyBox : TextBox
 /// No zones keeps the exact position it was saved at.</summary>
 sealed class TargetEditor
 {
-    public readonly Picker Display = new Picker(170d);
-    public readonly TextBox Zones = Ux.Field("", 64d);
+    public readonly Picker Display = new Picker(170);
+    public readonly TextBox Zones = Ux.Field("", 64);
     readonly List<string> _keys = [];
 
     public TargetEditor(Target t)

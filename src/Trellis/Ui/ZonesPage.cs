@@ -16,7 +16,7 @@ public sealed class ZonesPage : PageBase
     readonly StackPanel _list = new(), _profiles = new();
     readonly TextBox _name, _gap, _margin, _columns, _rows;
     readonly TextBlock _note, _summary, _selected;
-    readonly Picker _templates = new Picker(190d);
+    readonly Picker _templates = new Picker(190);
     readonly ZoneEditor _editor = new ZoneEditor();
 
     string _monKey = "";
@@ -32,14 +32,14 @@ public sealed class ZonesPage : PageBase
 
     public ZonesPage()
     {
-        _name = Ux.Field("", 220d);
-        _gap = Ux.Field("0", 50d);
-        _margin = Ux.Field("0", 50d);
-        _columns = Ux.Field("3", 40d);
-        _rows = Ux.Field("2", 40d);
-        _note = Kit.T("", 12.5, Kit.Dim, false, true);
-        _summary = Kit.T("", 12.5, Kit.Dim, false, true);
-        _selected = Kit.T("", 12.5, Kit.Dim, false, false);
+        _name = Ux.Field("", 220);
+        _gap = Ux.Field("0", 50);
+        _margin = Ux.Field("0", 50);
+        _columns = Ux.Field("3", 40);
+        _rows = Ux.Field("2", 40);
+        _note = Kit.T("", 12.5, Kit.Dim, wrap: true);
+        _summary = Kit.T("", 12.5, Kit.Dim, wrap: true);
+        _selected = Kit.T("", 12.5, Kit.Dim);
 
         _templates.SetOptions(Templates.All.Select(t => (t.Name, (Brush?)null)), -1);
         // Resets the picker to no selection after each pick, so choosing the same template again
@@ -47,8 +47,8 @@ public sealed class ZonesPage : PageBase
         _templates.Picked += i => { NewLayout(Templates.All[i].Name, Templates.All[i].Make()); _templates.Select(-1); };
         _editor.Edited += () => _selected.Text = _editor.Selected >= 0 ? $"Zone {_editor.Selected + 1} selected" : "";
 
-        var space = Kit.Line_(8d, Kit.T("New layout from", 12.5, Kit.Dim, false, false), _templates, Kit.T("or a grid of", 12.5, Kit.Dim, false, false), _columns,
-            Kit.T("×", 12.5, Kit.Dim, false, false), _rows, Ux.Ghost("Create grid", () =>
+        var newRow = Kit.Line_(8, Kit.T("New layout from", 12.5, Kit.Dim), _templates, Kit.T("or a grid of", 12.5, Kit.Dim), _columns,
+            Kit.T("×", 12.5, Kit.Dim), _rows, Ux.Ghost("Create grid", () =>
             {
                 // Grids are limited to 1 to 8 columns and rows; anything else, including
                 // non-numbers, is refused before a layout is stored.
@@ -65,33 +65,33 @@ public sealed class ZonesPage : PageBase
             Ux.Ghost("Delete zone", _editor.Delete),
             Ux.Ghost("Renumber", _editor.Renumber),
         })
-        { step.Margin = new Thickness(0d, 0d, 8d, 8d); wrap.Children.Add(step); }
+        { step.Margin = new Thickness(0, 0, 8, 8); wrap.Children.Add(step); }
 
-        var card = Kit.Card(Kit.Stack(12d, Kit.Line_(10d, Kit.T("Name", 12.5, Kit.Dim, false, false), _name, _selected),
+        var card = Kit.Card(Kit.Stack(12, Kit.Line_(10, Kit.T("Name", 12.5, Kit.Dim), _name, _selected),
             _editor, wrap,
-            Kit.Line_(8d, Kit.T("Gap between zones", 12.5, Kit.Dim, false, false), _gap,
-                Kit.T("px     Margin at the screen edge", 12.5, Kit.Dim, false, false), _margin, Kit.T("px  (at 100% scaling)", 12.5, Kit.Dim, false, false)),
-            Kit.Line_(8d, Ux.Main("Save", () => Save(false)), Ux.Main("Save and use on this display", () => Save(true)), Ux.Ghost("Duplicate", Duplicate), Ux.Ghost("Delete layout", Delete)),
-            _note, Ux.Note("Click a zone to select it. Drag a border to move it: every zone on that border moves with it, so they stay edge to edge. Hold Ctrl while dragging to move only one zone's edge, and drag inside a zone to move it whole: zones may overlap. Zone numbers are what the \"move to zone N\" shortcuts use.")), 16d);
+            Kit.Line_(8, Kit.T("Gap between zones", 12.5, Kit.Dim), _gap,
+                Kit.T("px     Margin at the screen edge", 12.5, Kit.Dim), _margin, Kit.T("px  (at 100% scaling)", 12.5, Kit.Dim)),
+            Kit.Line_(8, Ux.Main("Save", () => Save(false)), Ux.Main("Save and use on this display", () => Save(true)), Ux.Ghost("Duplicate", Duplicate), Ux.Ghost("Delete layout", Delete)),
+            _note, Ux.Note("Click a zone to select it. Drag a border to move it: every zone on that border moves with it, so they stay edge to edge. Hold Ctrl while dragging to move only one zone's edge, and drag inside a zone to move it whole: zones may overlap. Zone numbers are what the \"move to zone N\" shortcuts use.")), 16);
 
         // Moves every child out of the row into a WrapPanel so the "new layout" controls wrap on
         // narrow widths. The list is copied first because children are removed while iterating.
-        static UIElement newRowWrap(StackPanel row)
+        static UIElement Wrapped(StackPanel row)
         {
             var wrapped = new WrapPanel();
             foreach (var child in row.Children.Cast<FrameworkElement>().ToList())
             {
                 row.Children.Remove(child);
-                child.Margin = new Thickness(0d, 0d, 8d, 8d);
+                child.Margin = new Thickness(0, 0, 8, 8);
                 wrapped.Children.Add(child);
             }
             return wrapped;
         }
 
-        base.Content = Kit.Stack(14d,
-            Kit.Card(Kit.Stack(10d, _displays, _summary), 16d),
-            Kit.Row(14d, [1d, 2.4d], [Kit.Stack(14d, Kit.Titled("Layouts", Kit.Stack(10d, _list)), Kit.Titled("New layout", newRowWrap(space))), card]),
-            Kit.Titled("Display profiles", Kit.Stack(10d, Ux.Note("Trellis recognises each combination of displays (laptop alone, docked, projector) and keeps a separate choice of layout per display for each one. When the displays change, the layouts for that combination are applied by themselves."), _profiles)));
+        Content = Kit.Stack(14,
+            Kit.Card(Kit.Stack(10, _displays, _summary), 16),
+            Kit.Row(14, [1, 2.4], [Kit.Stack(14, Kit.Titled("Layouts", Kit.Stack(10, _list)), Kit.Titled("New layout", Wrapped(newRow))), card]),
+            Kit.Titled("Display profiles", Kit.Stack(10, Ux.Note("Trellis recognises each combination of displays (laptop alone, docked, projector) and keeps a separate choice of layout per display for each one. When the displays change, the layouts for that combination are applied by themselves."), _profiles)));
     }
 
     void Say(string text, bool problem = false) { _note.Text = text; _note.Foreground = problem ? Kit.Bad : Kit.Good; }
@@ -128,8 +128,8 @@ public sealed class ZonesPage : PageBase
             bool current = l.Id == inUse.Id, select = l.Id == _edit?.Id;
             var row = new Border
             {
-                Padding = new Thickness(10d, 8d, 10d, 8d), CornerRadius = new CornerRadius(7d), Cursor = Cursors.Hand,
-                Background = select ? Kit.Panel2 : Brushes.Transparent, BorderBrush = select ? Kit.Accent : Brushes.Transparent, BorderThickness = new Thickness(1d),
+                Padding = new Thickness(10, 8, 10, 8), CornerRadius = new CornerRadius(7), Cursor = Cursors.Hand,
+                Background = select ? Kit.Panel2 : Brushes.Transparent, BorderBrush = select ? Kit.Accent : Brushes.Transparent, BorderThickness = new Thickness(1),
             };
             var line = new DockPanel();
             if (current)
@@ -145,8 +145,8 @@ public sealed class ZonesPage : PageBase
                 DockPanel.SetDock(link, Dock.Right);
                 line.Children.Add(link);
             }
-            line.Children.Add(Kit.Stack(1d, Kit.T(l.Name, 13.5, null, true, false),
-                Kit.T(l.Zones.Count switch { 1 => "1 zone", var n => n + " zones" }, 12d, Kit.Dim, false, false)));
+            line.Children.Add(Kit.Stack(1, Kit.T(l.Name, 13.5, bold: true),
+                Kit.T(l.Zones.Count switch { 1 => "1 zone", var n => n + " zones" }, 12, Kit.Dim)));
             row.Child = line;
             row.MouseLeftButtonUp += delegate { Load(l); Shown(); };
             _list.Children.Add(row);
@@ -158,7 +158,7 @@ public sealed class ZonesPage : PageBase
             // The profile for the current display combination cannot be forgotten; only others get
             // a "Forget" link.
             var here = profile.Key == Monitors.ProfileKey;
-            var line = new DockPanel { Margin = new Thickness(0d, 2d, 0d, 2d) };
+            var line = new DockPanel { Margin = new Thickness(0, 2, 0, 2) };
             if (here)
             {
                 var tag = Kit.Tag("Connected now", Kit.Good);
@@ -173,7 +173,7 @@ public sealed class ZonesPage : PageBase
             }
             line.Children.Add(Kit.T(profile.Summary
                 + (here ? "" : $"   ·   last seen {DateTimeOffset.FromUnixTimeSeconds(profile.LastSeen).LocalDateTime:d MMM yyyy}"),
-                12.5, here ? Kit.Fg : Kit.Dim, false, false));
+                12.5, here ? Kit.Fg : Kit.Dim));
             _profiles.Children.Add(line);
         }
     }
