@@ -30,7 +30,7 @@ public sealed class RulesPage : PageBase
                     "only when the window's title contains some text."),
             _on,
             _rows,
-            Kit.Line_(8,
+            Kit.Across(8,
                 Ux.Main("Save rules", Save),
                 Ux.Ghost("Add a rule", () =>
                 {
@@ -74,7 +74,7 @@ public sealed class RulesPage : PageBase
         }
 
         if (_rules.Count > 0)
-            _rows.Children.Add(Kit.Line_(0,
+            _rows.Children.Add(Kit.Across(0,
                 Head("On", 44), Head("Program", 176), Head("Title contains (optional)", 216), Head("Where", 200)));
 
         for (var i = 0; i < _rules.Count; i++)
@@ -87,7 +87,7 @@ public sealed class RulesPage : PageBase
             var editor = new TargetEditor(rule.Target);
             _editors.Add((rule, on, exe, title, editor));
 
-            var row = Kit.Line_(10, on, exe, title, editor.Display, Kit.T("zone", 12.5, Kit.Dim), editor.Zones,
+            var row = Kit.Across(10, on, exe, title, editor.Display, Kit.T("zone", 12.5, Kit.Dim), editor.Zones,
                 Kit.Link("Delete", () => { Collect(); if (rule.Id != 0) E.Db.DeleteRule(rule.Id); _rules.RemoveAt(index); Build(); }));
             row.Margin = new System.Windows.Thickness(0, 0, 0, 8);
             _rows.Children.Add(row);

@@ -55,10 +55,10 @@ public sealed class SettingsPage : PageBase
 
         Content = Kit.Stack(14,
             Kit.Titled("Dragging windows into zones", Kit.Stack(10,
-                Kit.Line_(10, Kit.T("Show the zones while dragging a window with"), _modifier),
+                Kit.Across(10, Kit.T("Show the zones while dragging a window with"), _modifier),
                 Ux.Note("Hold the key while dragging and the zones appear; drop the window on one to fill it. "
                         + "\"Always\" shows them on every drag with no key held."),
-                Kit.Line_(8, Kit.T("Span two zones when the mouse is within"), _span,
+                Kit.Across(8, Kit.T("Span two zones when the mouse is within"), _span,
                     Kit.T("pixels of the border between them")),
                 _linked)),
             Kit.Titled("Position memory", Kit.Stack(8,
@@ -68,7 +68,7 @@ public sealed class SettingsPage : PageBase
                         + "combination of displays and puts them back when that combination returns. Positions "
                         + "are kept only while Trellis is running; nothing about your windows is saved to disk."))),
             Kit.Titled("Workspaces", Kit.Stack(8,
-                Kit.Line_(8, Kit.T("Wait up to"), _timeout,
+                Kit.Across(8, Kit.T("Wait up to"), _timeout,
                     Kit.T("seconds for an app that is being started to show its window")))),
             Kit.Titled("Exact sizes", Kit.Stack(8,
                 _presets,
@@ -77,7 +77,7 @@ public sealed class SettingsPage : PageBase
                         + "through them. Useful before recording the screen."))),
             Kit.Titled("Apps Trellis never touches", Kit.Stack(8,
                 _exclusions,
-                Kit.Line_(8, Ux.Ghost("Add the app of an open window\u2026", () =>
+                Kit.Across(8, Ux.Ghost("Add the app of an open window\u2026", () =>
                 {
                     var w = Ux.PickWindow(new Settings(), "Never touch this app");
                     // Windows with no executable name are ignored. Trim drops the leading newline
@@ -88,7 +88,7 @@ public sealed class SettingsPage : PageBase
                 Ux.Note("One program name per line, such as game.exe. Trellis never moves, resizes, "
                         + "minimises or records their windows. Full-screen games and videos, the taskbar, "
                         + "system dialogs, pop-ups and tool windows are always left alone without being listed."))),
-            Kit.Line_(12, Ux.Main("Save settings", Save), _saved),
+            Kit.Across(12, Ux.Main("Save settings", Save), _saved),
             Kit.Titled("Apps that run as administrator", Kit.Stack(10,
                 _adminState,
                 Kit.T("Windows does not allow a normal program to move the windows of an app that runs as "
@@ -97,15 +97,15 @@ public sealed class SettingsPage : PageBase
                       + "while one of them is active, and it says so when you try. This is a Windows "
                       + "security rule, not a fault. If you need those windows managed too, Trellis itself "
                       + "has to run as administrator.", 12.5, Kit.Dim),
-                Kit.Line_(8, Ux.Ghost("Restart Trellis as administrator", App.RestartElevated)),
+                Kit.Across(8, Ux.Ghost("Restart Trellis as administrator", App.RestartElevated)),
                 _adminLogin,
                 Ux.Note("Both ask for Windows' own permission prompt. Be aware that while Trellis runs as "
                         + "administrator, the apps a workspace starts also run as administrator."))),
             Kit.Titled("Appearance and start-up", Kit.Stack(10,
-                Kit.Line_(10, Kit.T("Theme"), _theme),
+                Kit.Across(10, Kit.T("Theme"), _theme),
                 _messages, _autostart)),
             Kit.Titled("Your layouts and workspaces", Kit.Stack(10,
-                Kit.Line_(8, Ux.Ghost("Export to a file\u2026", () => Export(_dataNote)),
+                Kit.Across(8, Ux.Ghost("Export to a file\u2026", () => Export(_dataNote)),
                     Ux.Ghost("Import from a file\u2026", Import)),
                 _dataNote,
                 Ux.Note("The export holds every zone layout, workspace, rule, display profile and setting in "

@@ -42,7 +42,7 @@ public sealed class ShortcutsPage : PageBase
                         "combination, Trellis says so here and does not take it. Shortcuts act on the active " +
                         "window. Windows does not deliver them to Trellis for a window whose app runs as " +
                         "administrator; see Settings."),
-                Kit.Line_(8,
+                Kit.Across(8,
                 Ux.Ghost("Reset every shortcut to its default", () =>
                     {
                         if (!Ux.Confirm("Trellis", "Reset every shortcut to its default?", "Reset")) return;
@@ -72,7 +72,7 @@ public sealed class ShortcutsPage : PageBase
                 var label = Kit.T(name, 13);
                 label.Width = 330;
 
-                var row = Kit.Line_(12, label, box);
+                var row = Kit.Across(12, label, box);
                 if (E.HotkeyState.TryGetValue(act.ToString(), out var info) && !info.Ok)
                     row.Children.Add(Kit.T(info.Why, 12.5, Kit.Bad));
                 else if (E.Cfg.Paused && act != Act.Pause && box.Hotkey != "")

@@ -91,7 +91,7 @@ public static class Ux
         w = Dialog(title, Kit.Stack(14,
             Kit.T(question, 13, wrap: true),
             box,
-            Kit.Line_(0, Main("OK", Ok), Ghost("Cancel", () => w!.Close()))), 420);
+            Kit.Across(0, Main("OK", Ok), Ghost("Cancel", () => w!.Close()))), 420);
 
         // Enter goes through Ok, so it obeys the same non-empty rule as the button.
         box.KeyDown += (_, e) => { if (e.Key == Key.Enter) Ok(); };
@@ -112,7 +112,7 @@ public static class Ux
         Window w = null!;
         w = Dialog(title, Kit.Stack(16,
             Kit.T(question, 13, wrap: true),
-            Kit.Line_(0, Main(yes, () => { ok = true; w.Close(); }), Ghost("Cancel", () => w.Close()))), 440);
+            Kit.Across(0, Main(yes, () => { ok = true; w.Close(); }), Ghost("Cancel", () => w.Close()))), 440);
         w.ShowDialog();
         return ok;
     }
@@ -146,7 +146,7 @@ public static class Ux
         if (list.Children.Count == 0) list.Children.Add(Kit.T("No app windows are open.", 13, Kit.Dim));
 
         var body = new ScrollViewer { MaxHeight = 420, VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Content = list };
-        w = Dialog(title, Kit.Stack(12, Kit.T("Choose a window", 15, bold: true), body, Kit.Line_(0, Ghost("Cancel", () => w.Close()))), 520);
+        w = Dialog(title, Kit.Stack(12, Kit.T("Choose a window", 15, bold: true), body, Kit.Across(0, Ghost("Cancel", () => w.Close()))), 520);
         w.ShowDialog();
         return picked;
     }

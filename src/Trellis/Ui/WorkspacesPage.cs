@@ -28,7 +28,7 @@ public sealed class WorkspacesPage : PageBase
 
         Content = Kit.Stack(14,
             Kit.Titled("Save the current arrangement", Kit.Stack(10,
-                Kit.Line_(10, Kit.T("Name", 12.5, Kit.Dim), _newName,
+                Kit.Across(10, Kit.T("Name", 12.5, Kit.Dim), _newName,
                     Ux.Main("Save workspace", SaveCurrent)),
                 _note,
                 Ux.Note(
@@ -89,7 +89,7 @@ public sealed class WorkspacesPage : PageBase
 
     Border Summary(Workspace ws)
     {
-        var top = Kit.Line_(0,
+        var top = Kit.Across(0,
             Ux.Main("Open", () =>
             {
                 var result = E.OpenWorkspace(ws.Id);
@@ -116,7 +116,7 @@ public sealed class WorkspacesPage : PageBase
 
         var header = new DockPanel();
         header.Children.Add(top);
-        var left = Kit.Line_(10, Kit.T(ws.Name, 16, bold: true));
+        var left = Kit.Across(10, Kit.T(ws.Name, 16, bold: true));
         if (ws.Template) left.Children.Add(Kit.Tag("Example: edit to suit", Kit.Watch));
         if (ws.Hotkey != "")
             // Red means the shortcut could not be registered.
@@ -156,7 +156,7 @@ public sealed class WorkspacesPage : PageBase
             picker.SetOptions(layouts.Select(l => (l.Name, (Brush?)null)),
                 layouts.FindIndex(l => l.Id == (ws.Layouts.TryGetValue(key, out var id) ? id : (mon != null ? E.LayoutOf(mon).Id : 0L))));
             layoutPickers.Add((key, picker));
-            var line = Kit.Line_(10,
+            var line = Kit.Across(10,
                 Kit.T(mon == null ? "A display not connected now" : (key == "" ? "Main display" : $"Display {mon.Index}"), 12.5, Kit.Dim),
                 picker);
             line.Margin = new Thickness(0, 0, 0, 6);
@@ -177,7 +177,7 @@ public sealed class WorkspacesPage : PageBase
                 args.ToolTip = "Launch arguments: what the app is started with, usually a file or folder.";
                 var editor = new TargetEditor(item.Target);
                 editors.Add((item, args, editor));
-                var row = Kit.Line_(
+                var row = Kit.Across(
                     8,
                     Kit.Link("▲", () => Move(index, -1)), Kit.Link("▼", () => Move(index, 1)),
                     new Border { Width = 190, Child = Kit.Stack(0, Kit.T(item.Name, 13, bold: true), Kit.T(item.ExeName, 11.5, Kit.Faint)) },
@@ -285,13 +285,13 @@ public sealed class WorkspacesPage : PageBase
 
         Refill();
         return Kit.Card(Kit.Stack(14,
-            Kit.Line_(10, Kit.T("Name", 12.5, Kit.Dim), name, Kit.T("Shortcut", 12.5, Kit.Dim), hotkey),
+            Kit.Across(10, Kit.T("Name", 12.5, Kit.Dim), name, Kit.T("Shortcut", 12.5, Kit.Dim), hotkey),
             minimise,
             Kit.Stack(6, Kit.Caption("Zone layout per display"), layoutRows),
             Kit.Stack(6, Kit.Caption("Apps, in the order they are started"), rows,
                 Ux.Note("The box after each app holds its launch arguments. Zone numbers refer to the layout chosen above; leave the zone empty to keep the exact position.")),
-            Kit.Line_(8, Ux.Ghost("Add a program…", AddProgram), Ux.Ghost("Add an open window…", AddWindow)),
+            Kit.Across(8, Ux.Ghost("Add a program…", AddProgram), Ux.Ghost("Add an open window…", AddWindow)),
             problem,
-            Kit.Line_(8, Ux.Main("Save", SaveThis), Ux.Ghost("Cancel", Close))));
+            Kit.Across(8, Ux.Main("Save", SaveThis), Ux.Ghost("Cancel", Close))));
     }
 }

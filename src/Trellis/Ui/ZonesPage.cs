@@ -47,7 +47,7 @@ public sealed class ZonesPage : PageBase
         _templates.Picked += i => { NewLayout(Templates.All[i].Name, Templates.All[i].Make()); _templates.Select(-1); };
         _editor.Edited += () => _selected.Text = _editor.Selected >= 0 ? $"Zone {_editor.Selected + 1} selected" : "";
 
-        var newRow = Kit.Line_(8, Kit.T("New layout from", 12.5, Kit.Dim), _templates, Kit.T("or a grid of", 12.5, Kit.Dim), _columns,
+        var newRow = Kit.Across(8, Kit.T("New layout from", 12.5, Kit.Dim), _templates, Kit.T("or a grid of", 12.5, Kit.Dim), _columns,
             Kit.T("×", 12.5, Kit.Dim), _rows, Ux.Ghost("Create grid", () =>
             {
                 // Grids are limited to 1 to 8 columns and rows; anything else, including
@@ -67,11 +67,11 @@ public sealed class ZonesPage : PageBase
         })
         { step.Margin = new Thickness(0, 0, 8, 8); wrap.Children.Add(step); }
 
-        var card = Kit.Card(Kit.Stack(12, Kit.Line_(10, Kit.T("Name", 12.5, Kit.Dim), _name, _selected),
+        var card = Kit.Card(Kit.Stack(12, Kit.Across(10, Kit.T("Name", 12.5, Kit.Dim), _name, _selected),
             _editor, wrap,
-            Kit.Line_(8, Kit.T("Gap between zones", 12.5, Kit.Dim), _gap,
+            Kit.Across(8, Kit.T("Gap between zones", 12.5, Kit.Dim), _gap,
                 Kit.T("px     Margin at the screen edge", 12.5, Kit.Dim), _margin, Kit.T("px  (at 100% scaling)", 12.5, Kit.Dim)),
-            Kit.Line_(8, Ux.Main("Save", () => Save(false)), Ux.Main("Save and use on this display", () => Save(true)), Ux.Ghost("Duplicate", Duplicate), Ux.Ghost("Delete layout", Delete)),
+            Kit.Across(8, Ux.Main("Save", () => Save(false)), Ux.Main("Save and use on this display", () => Save(true)), Ux.Ghost("Duplicate", Duplicate), Ux.Ghost("Delete layout", Delete)),
             _note, Ux.Note("Click a zone to select it. Drag a border to move it: every zone on that border moves with it, so they stay edge to edge. Hold Ctrl while dragging to move only one zone's edge, and drag inside a zone to move it whole: zones may overlap. Zone numbers are what the \"move to zone N\" shortcuts use.")), 16);
 
         // Moves every child out of the row into a WrapPanel so the "new layout" controls wrap on
