@@ -1089,7 +1089,7 @@ public sealed class Engine
     {
         if (key is Key.None or Key.LeftCtrl or Key.RightCtrl or Key.LeftAlt or Key.RightAlt
             or Key.LeftShift or Key.RightShift or Key.LWin or Key.RWin or Key.System) { return ""; }
-        string name = key is >= Key.D0 and <= Key.D9 ? ((int)key - (int)Key.D0).ToString() : key.ToString();
+        string name = key is >= Key.D0 and <= Key.D9 ? (key - Key.D0).ToString() : key.ToString();
         // Modifiers are always written in the order Ctrl, Shift, Win, Alt, so one key press always
         // gives the same text.
         string text = (ctrl ? "Ctrl+" : "") + (shift ? "Shift+" : "") + (win ? "Win+" : "") + (alt ? "Alt+" : "") + name;
