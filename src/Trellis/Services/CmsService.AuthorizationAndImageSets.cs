@@ -320,7 +320,7 @@ namespace Trellis.Services
             {
                 try
                 {
-                    var TrellisUserLog = new TrellisUserLog
+                    var userLog = new TrellisUserLog
                     {
                         State = 0,
                         CreatedOn = DateTime.Now,
@@ -331,10 +331,10 @@ namespace Trellis.Services
                         LogMessageId = (int)logMessage
                     };
 
-                    trellisUserLogsRepository_.Add(TrellisUserLog);
+                    trellisUserLogsRepository_.Add(userLog);
                     unitOfWork_.Commit();
 
-                    id = TrellisUserLog.Id;
+                    id = userLog.Id;
                 }
                 catch (Exception ex)
                 {
@@ -352,7 +352,7 @@ namespace Trellis.Services
         {
             try
             {
-                var ErrorUserLog = new ErrorUserLog
+                var errorLog = new ErrorUserLog
                 {
                     State = 0,
                     CreatedOn = DateTime.Now,
@@ -362,7 +362,7 @@ namespace Trellis.Services
                     LogText = logText
                 };
 
-                errorUserLogsRepository_.Add(ErrorUserLog);
+                errorUserLogsRepository_.Add(errorLog);
                 unitOfWork_.Commit();
             }
             catch (Exception ex)
@@ -400,7 +400,7 @@ namespace Trellis.Services
             return resultList;
         }
 
-        private void CleanDirectory(IDictionary<string, Staticlink.Cms.Models.ShortTableInfo> tableDictionary, 
+        private void CleanDirectory(IDictionary<string, ShortTableInfo> tableDictionary, 
             IQueryable<Attachment> queryable, string directoryPath, IList<string> resultList, bool recurse = false)
         {
             if (Directory.Exists(directoryPath))

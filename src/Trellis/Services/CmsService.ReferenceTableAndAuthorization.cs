@@ -103,8 +103,8 @@ namespace Trellis.Services
                 whereValues.Add(filterId);
             }
 
-            var whereClause_ = whereClause.ToString();
-            var whereValues_ = whereValues.ToArray();
+            var whereText = whereClause.ToString();
+            var whereArgs = whereValues.ToArray();
 
             if (referenceTable.ShowAlfaIndexes)
             {
@@ -112,7 +112,7 @@ namespace Trellis.Services
 
                 // Index letters are gathered by loading every row that passes the hidden-value and
                 // filter clause, before paging, so this is a full scan of the filtered table.
-                foreach (dynamic item in query.Where(whereClause_, whereValues_))
+                foreach (dynamic item in query.Where(whereText, whereArgs))
                 {
                     string value = Convert.ToString(DataBinder.Eval(item, columnName));
                     // A null or empty value still counts as a row, but gives no letter.
@@ -129,7 +129,7 @@ namespace Trellis.Services
                     // and group filter clause is added again further down; the count taken here
                     // applies that clause too.
                     query = query.Where(columnName + ".StartsWith(@0)", referenceTable.PageIndexAlfa);
-                    referenceTable.TotalRows = query.Where(whereClause_, whereValues_).Count();
+                    referenceTable.TotalRows = query.Where(whereText, whereArgs).Count();
                 }
 
                 // Sorting before Distinct keeps the letters in order; Distinct preserves the
@@ -138,7 +138,7 @@ namespace Trellis.Services
                 referenceTable.AlfaIndexes = referenceTable.AlfaIndexes.Distinct().Where(i => i.Length > 0).ToList();
             }
 
-            query = query.Where(whereClause_, whereValues_).OrderBy(orderByClause);
+            query = query.Where(whereText, whereArgs).OrderBy(orderByClause);
 
             if (referenceTable.ShowPagers)
             {
@@ -268,7 +268,7 @@ namespace Trellis.Services
 
                 if (authorizationUser != null)
                 {
-                    var authorizationModel_ =
+                    var userAuthorizationModel =
                         Xml.XmlDeserializeFromString(authorizationUser.XmlData, typeof(AuthorizationModel)) as
                             AuthorizationModel;
 
@@ -276,13 +276,13 @@ namespace Trellis.Services
                     // otherwise it replaces them, and role settings are ignored.
                     if (authorizationUser.InheritBaseAuthorization)
                     {
-                        MergeAuthorizations(authorizationModel_.CmsGroups, clone);
+                        MergeAuthorizations(userAuthorizationModel.CmsGroups, clone);
                         authorization.InheritBaseAuthorization = true;
                         authorization.CmsGroups = clone;
                     }
                     else
                     {
-                        authorization.CmsGroups = authorizationModel_.CmsGroups;
+                        authorization.CmsGroups = userAuthorizationModel.CmsGroups;
                     }
                 }
                 else

@@ -287,7 +287,7 @@ namespace Trellis.Services
             {
                 try
                 {
-                    (Directory.GetFiles(baseDir, filename, SearchOption.AllDirectories)).ToList().ForEach(file =>
+                    Directory.GetFiles(baseDir, filename, SearchOption.AllDirectories).ToList().ForEach(file =>
                     {
                         File.Delete(file);
                     });

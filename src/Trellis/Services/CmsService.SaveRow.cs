@@ -49,7 +49,7 @@ namespace Trellis.Services
             }
             else
             {
-                primaryKey = ((dynamic)row).GetType().GetProperty(primaryKeyName).GetValue(row, null);
+                primaryKey = row.GetType().GetProperty(primaryKeyName).GetValue(row, null);
             }
 
 
@@ -117,12 +117,12 @@ namespace Trellis.Services
 
             if (isNew)
             {
-                var tabsToCreate = ((IEnumerable<Staticlink.Cms.Models.TabInfo>)tableInfo.Tabs).Where(i => i.Type.Equals("Childs") && i.AutoCreate);
+                var tabsToCreate = tableInfo.Tabs.Where(i => i.Type.Equals("Childs") && i.AutoCreate);
                 foreach (TabInfo tab in tabsToCreate)
                 {
                     dynamic childRepository = unitOfWork_.GetType().GetProperty(tab.Table + "Repository").GetValue(unitOfWork_, null);
                     TableInfo childTableInfo = GetTableInfo(tab.Table, userProfileId);
-                    ColumnInfo columnInfo = ((IEnumerable<ColumnInfo>)childTableInfo.Columns).Where(i => i.Name.Equals(tab.AutoCreateEnumField)).FirstOrDefault();
+                    ColumnInfo columnInfo = childTableInfo.Columns.Where(i => i.Name.Equals(tab.AutoCreateEnumField)).FirstOrDefault();
 
                     // columnInfo is null when the child table has no column named
                     // AutoCreateEnumField, and this line then throws.
@@ -151,7 +151,7 @@ namespace Trellis.Services
             if (isNew) //key is generated on insert
             {
                 if (isExternal)
-                    primaryKey = ((dynamic)row).GetType().GetProperty(primaryKeyName).GetValue(row, null);
+                    primaryKey = row.GetType().GetProperty(primaryKeyName).GetValue(row, null);
                 else
                     primaryKey = ((dynamic)row).Id;
             }

@@ -97,13 +97,13 @@ namespace Trellis.Services
             }
 
             StringBuilder sbHiddenWhereClause = new StringBuilder();
-            var temp = paramCount;
-            MakeHiddenValuesWhereClause(svm.TableInfo, sbHiddenWhereClause, paramList, ref temp);
-            if (temp > paramCount) //Only add hidden where clause if we added something
+            var hiddenParamCount = paramCount;
+            MakeHiddenValuesWhereClause(svm.TableInfo, sbHiddenWhereClause, paramList, ref hiddenParamCount);
+            if (hiddenParamCount > paramCount) //Only add hidden where clause if we added something
             {
                 sb.Append(" AND ");
                 sb.Append(sbHiddenWhereClause.ToString());
-                paramCount = temp;
+                paramCount = hiddenParamCount;
             }
 
             var result = query.Where(sb.ToString(), paramList.ToArray());

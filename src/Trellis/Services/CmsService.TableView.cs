@@ -16,7 +16,7 @@ namespace Trellis.Services
         public object GetTableViewModel(string tableName, string tableSingleName, object id, string userProfileId)
         {
 
-            var entityType = System.Type.GetType("Trellis.Models." + tableSingleName);
+            var entityType = Type.GetType("Trellis.Models." + tableSingleName);
             if (entityType == null)
             {
                 dynamic repository = unitOfWork_.GetType().GetProperty(tableName + "Repository").GetValue(unitOfWork_, null);

@@ -18,32 +18,32 @@ namespace Trellis.Services
         /// </summary>
         TreeViewModel GetChilds(string tableName, string whereClause, string userProfileId)
         {
-            TreeViewModel tabelView = new TreeViewModel();
-            tabelView.TableInfo = this.GetTableInfo(tableName, userProfileId);
-            tabelView.Rows = new List<TreeRow>();
+            TreeViewModel tableView = new TreeViewModel();
+            tableView.TableInfo = this.GetTableInfo(tableName, userProfileId);
+            tableView.Rows = new List<TreeRow>();
 
             // Resolves the repository by reflection, so the unit of work needs a property named
             // tableName + "Repository" or the chained GetValue call fails.
             dynamic rep = unitOfWork_.GetType().GetProperty(tableName + "Repository").GetValue(unitOfWork_, null);
             IQueryable query = rep.AsQueryable();
-            string pk = tabelView.TableInfo.PrimaryKeyName;
+            string pk = tableView.TableInfo.PrimaryKeyName;
 
             // Rows are ordered by SortPosition when the table has a sort column, otherwise newest
             // first by primary key, for example "Id desc".
-            string o = string.Empty;
-            if (tabelView.TableInfo.HasSortColumn)
+            string orderBy = string.Empty;
+            if (tableView.TableInfo.HasSortColumn)
             {
-                o = "SortPosition asc";
+                orderBy = "SortPosition asc";
             }
             else
             {
-                o = pk + " desc";
+                orderBy = pk + " desc";
             }
 
             // Rows are collected into a list first so the query is done before the recursive child
             // queries run.
             List<object> items = new List<object>();
-            foreach (var row in query.Where(whereClause).OrderBy(o))
+            foreach (var row in query.Where(whereClause).OrderBy(orderBy))
             {
                 items.Add(row);
             }
@@ -55,7 +55,7 @@ namespace Trellis.Services
                 treeRow.Id = (int)row.GetType().GetProperty(pk).GetValue(row, null);
 
                 treeRow.Columns = new List<string>();
-                foreach (var ht in tabelView.TableInfo.HeaderTitles)
+                foreach (var ht in tableView.TableInfo.HeaderTitles)
                 {
                     var value = row.GetType().GetProperty(ht.Name).GetValue(row, null);
 
@@ -71,20 +71,20 @@ namespace Trellis.Services
                     }
                 }
 
-                var view = tabelView.TableInfo.Views.Where(i => i.Type.Equals("Tree")).FirstOrDefault();
+                var view = tableView.TableInfo.Views.Where(i => i.Type.Equals("Tree")).FirstOrDefault();
                 if (view != null)
                 {
                     // Children are filtered by the foreign key named TableSingleName + "Id", so a
                     // row 7 in a Page table gives "PageId = 7".
-                    string wClause = tabelView.TableInfo.TableSingleName + "Id = " + treeRow.Id;
+                    string wClause = tableView.TableInfo.TableSingleName + "Id = " + treeRow.Id;
                     string childTableName = view.ChildTable;
                     treeRow.Childs = this.GetChilds(childTableName, wClause, userProfileId);
                 }
 
-                tabelView.Rows.Add(treeRow);
+                tableView.Rows.Add(treeRow);
             }
 
-            return tabelView;
+            return tableView;
         }
 
         public TreeViewModel GetTreeViewModel(string tableName, int viewId, int pageIndex, int pageSize, string userProfileId)
