@@ -46,18 +46,18 @@ namespace Trellis.Models
             foreach (
                 var column in this.TableInfo.Columns.Where(i => i.TabId == tabId && i.ShowInEditView))
             {
-                dynamic temp;
+                dynamic columnValue;
 
                 // "Reflect" columns go through DataBinder.Eval, which accepts dotted paths into
                 // nested objects; other columns must be direct properties of Row, or GetProperty
                 // returns null and the call fails.
                 if (column.Type.Equals("Reflect")) 
                 {
-                    temp = DataBinder.Eval(Row, column.Name);
+                    columnValue = DataBinder.Eval(Row, column.Name);
                 }
                 else
                 {
-                    temp = Row.GetType().GetProperty(column.Name).GetValue(Row, null);
+                    columnValue = Row.GetType().GetProperty(column.Name).GetValue(Row, null);
                 }
 
                 // A non-empty primary key name on the referenced table means children are matched
@@ -66,13 +66,13 @@ namespace Trellis.Models
                 if (column.Type.Equals("ChildCheckbox"))
                 {
                     bool isForeignKey = true;
-                    var primaryKeyname = column.ReferenceTable.PrimaryKeyName;
-                    if (!string.IsNullOrEmpty(primaryKeyname))
+                    var primaryKeyName = column.ReferenceTable.PrimaryKeyName;
+                    if (!string.IsNullOrEmpty(primaryKeyName))
                     {
                         isForeignKey = false;
                     }
     
-                    foreach (var child in temp)
+                    foreach (var child in columnValue)
                     {
                         dynamic relationId;
                         if (isForeignKey)
@@ -81,7 +81,7 @@ namespace Trellis.Models
                         }
                         else
                         {
-                            relationId = child.GetType().GetProperty(primaryKeyname).GetValue(child, null);
+                            relationId = child.GetType().GetProperty(primaryKeyName).GetValue(child, null);
                         }
 
                         if (column.ChildCheckboxList.ContainsKey(relationId))
@@ -99,9 +99,9 @@ namespace Trellis.Models
                     {
                         dynamic relatedKey = relatedRow.GetType().GetProperty(column.ReferenceTable.PrimaryKeyName).GetValue(relatedRow, null);
                         StringBuilder keyValue = new StringBuilder();
-                        foreach (var column_ in column.ReferenceTable.Column.Split(','))
+                        foreach (var displayColumn in column.ReferenceTable.Column.Split(','))
                         {
-                            var value = DataBinder.Eval(relatedRow, column_.Trim());
+                            var value = DataBinder.Eval(relatedRow, displayColumn.Trim());
                             keyValue.Append(Convert.ToString(value));
                             keyValue.Append(" - ");
                         }
@@ -119,7 +119,7 @@ namespace Trellis.Models
                 {
                     Name = column.Name,
                     Description = column.Description,
-                    Value = temp != null ? temp.ToString() : null,
+                    Value = columnValue != null ? columnValue.ToString() : null,
                     Type = column.Type,
                     SelectList = column.SelectList,
                     ReferenceList = column.ReferenceList,
